@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data.OleDb;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using SphinxOPCClientXControl1;
+
+/// <summary>
+/// \addtogroup BriviRix
+/// dorraNoIO SPHINX API
+/// \{
+/// </summary>
+/// \addtogroup Controllers
+/// Controllers, Controller, Read and Write methods
+/// \{
+namespace dorraNo.IO.Sphinx
+{
+  /// <summary>
+  /// Collection of Controller Objects
+  /// </summary>
+  [ComVisible(true)]
+  public class Controllers : IControllers, IEnumerable<IController>, IEnumerable<Controller>
+  {
+    // The parent Sphinx Object
+    private Sphinx parent;
+    // Dictionary of Controllers
+    private Dictionary<int, Controller> controllers = new Dictionary<int, Controller>();
+
+    /// <summary>
+    /// Collection of Controller Objects
+    /// </summary>
+    /// <param name="parent">Sphinx object</param>
+    internal Controllers(Sphinx parent)
+    {
+      Trace.WriteLine("Creating Controllers");
+      this.parent = parent;
+      Update();
+    }
+
+    /// <summary>
+    /// Entries are merged by DPUID. An existing Controller object is reloaded in place, so
+    /// references already handed out stay current. Entries missing from the source are never
+    /// removed.
+    /// </summary>
+    internal void Update()
+    {
+      var Client = parent.Client;
+      if (Client != null && Client.Logined)
+      {
+        Trace.WriteLine("Updating controllers from the client");
+        // The item count is passed separately because the client returns an array without its
+        // length.
+        foreach (ControllerInfo info in DelphiArrays.ExtractItems(Client.GetControllers(), Client.GetControllerCount(), typeof(ControllerInfo)))
+        {
+          if (controllers.ContainsKey(info.DPUID))
+            controllers[info.DPUID].Load(info);
+          else
+            controllers.Add(info.DPUID, new Controller(parent, info));
+        }
+      } else {
+        Trace.WriteLine("Updating controllers from the database");
+        // parent.Database must already be an open connection.
+        OleDbCommand command = new OleDbCommand("Select * From Access_Dpues Order By DPUID", parent.Database);
+        OleDbDataReader reader = command.ExecuteReader();
+        while (reader.Read())
+        {
+          // The cast throws if DPUID is DBNull or is not stored as a 32-bit integer.
+          int ctrl = (int)reader["DPUID"];
+          if (controllers.ContainsKey(ctrl))
+            controllers[ctrl].Load(reader);
+          else
+            controllers.Add(ctrl, new Controller(parent, reader));
+        }
+        reader.Close();
+      }
+    }
+    /// <summary>
+    /// The number of Controllers in the collection
+    /// </summary>
+    public int Count
+    {
+      get { return controllers.Count; }
+    }
+    /// <summary>
+    /// Allows fetching of a particular Controller
+    /// </summary>
+    /// <param name="lineID">Line ID</param>
+    /// <param name="dpuID">Controller ID</param>
+    /// <returns>Controller object</returns>
+   public Controller this[int lineID, int dpuID]
+    {
+      // The dictionary is keyed by DPUID alone, so finding a line and DPUID pair needs a linear
+      // scan. When nothing matches, this throws instead of returning null.
+      get
+      {
+        // find the one with the correct ID
+        foreach (Controller info in controllers.Values)
+        {
+          if (info.LineID == lineID && info.DPUID == dpuID)
+            return info;
+        }
+        throw new IOItemNotFoundException("controller");
+      }
+    }
+
+    /// <summary>
+    /// Enumerator
+    /// </summary>
+    /// <returns>Controller IEnumerator</returns>
+    public IEnumerator GetEnumerator()
+    {
+      return controllers.Values.GetEnumerator();
+    }
+    /// <summary>
+    /// This is a separate iterator, so the values are yielded through the IController interface.
+    /// </summary>
+    IEnumerator<IController> IEnumerable<IController>.GetEnumerator()
+    {
+      foreach (Controller c in controllers.Values)
+        yield return c;
+    }
+
+    IEnumerator<Controller> IEnumerable<Controller>.GetEnumerator()
+    {
+      return controllers.Values.GetEnumerator();
+    }
+
+    IController IControllers.this[string id]
+    {
+      get
+      {
+        foreach (IController c in controllers.Values)
+        {
+          // The == comparison is ordinal and case-sensitive. The first controller whose ID matches
+          // is returned.
+          if (c.ID == id)
+            return c;
+        }
+        throw new IOItemNotFoundException("controller");
+      }
+    }
+  }
+}
+/// \}
+/// \}

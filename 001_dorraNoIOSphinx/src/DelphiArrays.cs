@@ -1,0 +1,46 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+
+namespace dorraNo.IO.Sphinx
+{
+    /// <summary>
+    /// Reads arrays of fixed-layout structures from byte buffers passed back by the client.
+    /// </summary>
+    static class DelphiArrays
+    {
+        internal static ArrayList ExtractItems(Object data, Int32 count, Type arrayType)
+        {
+            // Anything that is not a byte array gives an empty list rather than throwing.
+            if (data is Byte[])
+                return ExtractItems((Byte[]) data, count, arrayType);
+            else
+                return new ArrayList();
+        }
+
+        internal static ArrayList ExtractItems(Byte[] buffer, Int32 count, Type arrayType)
+        {
+            ArrayList items = new ArrayList();
+
+            // The buffer is pinned so element addresses stay valid while structures are copied
+            // out.
+            GCHandle pin = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+
+            // The count is not checked against the buffer length; the caller must make sure count
+            // times the structure size fits.
+            for (Int32 i = 0; i < count; i++)
+            {
+                // The instance only serves to measure the structure size; PtrToStructure replaces
+                // it with the copied data.
+                Object tmpObj = arrayType.Assembly.CreateInstance(arrayType.FullName);
+                tmpObj = Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, i * Marshal.SizeOf(tmpObj)), arrayType);
+
+                items.Add(tmpObj);
+            }
+
+            pin.Free();
+
+            return items;
+        }
+    }
+}
