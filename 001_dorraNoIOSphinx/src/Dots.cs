@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using dorraNo.IO.Phoenix;
 using System.Diagnostics;
 
 using SphinxOPCClientXControl1;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using System.Runtime.InteropServices.ComTypes;
 
 using SphinxOPCClientXControl1;
