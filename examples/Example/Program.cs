@@ -1,11 +1,16 @@
 // Does the host's part for each driver: loads it, drives it as the host would and prints what
 // comes back. One command a driver.
 using System;
+using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using dorraNo.IO;
+using dorraNo.IO.Net2;
 using dorraNo.IO.Sphinx;
 using dorraNo.IO.Velleman;
 using ICIO;
+using Paxton.Net2.OemClientLibrary;
 using SphinxOPCClientXControl1;
 
 static class Program
@@ -17,11 +22,14 @@ static class Program
             case "sphinx" when args.Length == 5:
                 Sphinx(args[1], args[2], args[3], int.Parse(args[4]));
                 return 0;
+            case "net2" when args.Length == 5:
+                return Net2(args[1], int.Parse(args[2]), args[3], args[4]);
             case "velleman" when args.Length == 3:
                 Velleman(args[1], args[2]);
                 return 0;
             default:
                 Console.Error.WriteLine("Usage: Example sphinx <connection string> <operator> <password> <card number>");
+                Console.Error.WriteLine("       Example net2 <host> <port> <operator> <password>");
                 Console.Error.WriteLine("       Example velleman <serial port> <board address>");
                 return 1;
         }
@@ -91,5 +99,57 @@ static class Program
     {
         return e.Time.ToString("HH:mm:ss") + " " + e.ID + " " + e.Description + " (" + e.Priority + ") at " +
             e.Controller()?.Name + ", " + e.Device()?.Name;
+    }
+
+    /// <summary>
+    /// Sets up a site with two operators and two doors on the port, then connects to it,
+    /// authenticates, lists the doors, monitors them, opens and closes one, pulses the other and
+    /// prints the events that arrive and the event log.
+    /// </summary>
+    static int Net2(string host, int port, string operatorName, string password)
+    {
+        using var site = new Net2Site(port);
+        site.AddOperator(1, "System engineer", "net2");
+        site.AddOperator(2, "Reception", "frontdesk");
+        site.AddDoor(1001, "Main door", 0x0E);
+        site.AddDoor(1002, "Goods in", 0x0E);
+
+        using var client = new Net2Client(host, port);
+        if (!client.CheckConnection())
+        {
+            Console.WriteLine("No connection: " + client.LastErrorMessage);
+            return 2;
+        }
+        Console.WriteLine("Connected to " + client.ServerHostName);
+        if (!client.AuthenticateUser(operatorName, password))
+        {
+            Console.WriteLine(operatorName + " was refused: " + client.LastErrorMessage);
+            return 2;
+        }
+        Console.WriteLine("Authenticated as " + operatorName);
+        foreach (var door in client.GetDoors())
+            Console.WriteLine("Door " + door.Item1 + ": " + door.Item2 + ", " + Flags(door.Item3));
+
+        DateTime start = DateTime.Now.AddSeconds(-1);
+        client.Net2AccessEvent += (sender, id, time, type, sub, address, user) => Console.WriteLine("Access event " + id + " at door " + address + ": " + type + ", " + sub + " (" + user + ")");
+        client.Net2DoorStatusChangedEvent += (sender, address, status) => Console.WriteLine("Door " + address + " status: " + Flags(status));
+        client.MonitorAllDoors();
+
+        client.OpenDoor(1001);
+        client.CloseDoor(1001);
+        client.ControlDoorEx(1002, 1, 1, 500, 1);
+        Thread.Sleep(1000);
+        site.PresentCard(1001, "Jane Smith");
+
+        Console.WriteLine("Event log, newest first:");
+        DataTable log = client.ViewEvents(string.Format(CultureInfo.InvariantCulture, "EventDateTime >= #{0:MM/dd/yyyy HH:mm:ss}#", start), "EventId DESC").Tables[0];
+        foreach (DataRow row in log.Rows)
+            Console.WriteLine("  " + row["EventId"] + " " + ((DateTime)row["EventDateTime"]).ToString("HH:mm:ss.fff") + " door " + row["Address"] + ": " + row["EventTypeDescription"] + " (" + row["Username"] + ")");
+        return 0;
+    }
+
+    static string Flags(DoorStatusFlags status)
+    {
+        return string.Join(" | ", Enum.GetValues<DoorStatusFlags>().Where(flag => flag != 0 && status.HasFlag(flag)));
     }
 }
