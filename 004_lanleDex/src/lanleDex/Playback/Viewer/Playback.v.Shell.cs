@@ -3,7 +3,6 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using static calteTor.DwmApi;
-using static calteTor.CrashLogger;
 using static lanleDex.Playback.Viewer.VCM;
 using Path = System.IO.Path;
 
@@ -77,7 +76,9 @@ namespace calteTor
 		Unknown,
 		Info = 0x40,
 		Warning = 0x80,
-		Error = 0xC0
+		Error = 0xC0,
+		// A failure that play recovers from is logged with a warning's severity.
+		Recoverable = Warning
 	}
 
 	/// <summary>
@@ -107,7 +108,8 @@ namespace calteTor
 		Authentication,
 		MobileDevices = 0x13,
 		AutoUpdates,
-		iDomain
+		iDomain,
+		PlaybackConsole
 	}
 
 	internal static class DwmApi

@@ -625,7 +625,7 @@ namespace lanleDex.Playback.Viewer
             this.SliderTimer = new System.Windows.Forms.Timer( this.components );
             this.Timeline = new System.Windows.Forms.PictureBox();
             this.SpeedNativeMarker = new System.Windows.Forms.PictureBox();
-            this.timeline1 = new lanleDex.Playback.TimelineTimes();
+            this.timeline1 = new lanleDex.Playback.Viewer.TimelineTimes();
             this.ResizeHandle = new calteTor.SizeHandle();
             this.DateControl = new calteTor.DateTimePickerEx();
             DateLabel = new System.Windows.Forms.Label();
