@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+
+namespace lanleDex.Playback
+{
+	/// <summary>
+	/// Plays a feed kept on a recording server, over HTTP, within a session that the server
+	/// opens. With JPEG it fetches frame by frame; with MJPEG forward play reads the frames from
+	/// one stream, and every other move fetches its frame alone. The server makes the videos.
+	/// </summary>
+	public class Remote : Playback
+	{
+		private readonly string url;
+		private readonly string feed;
+		private readonly RemotePlaybackStreamType type;
+		private string session;
+		private WebResponse streamResponse;
+		private Stream stream;
+		private string streamTime;
+
+		public Remote(string url, string feedId, RemotePlaybackStreamType type)
+		{
+			if (type == RemotePlaybackStreamType.H264)
+				throw new PlaybackException("H.264 streams can't be played here: there is no H.264 decoder. Ask for MJPEG or JPEG instead.");
+			this.url = url.EndsWith("/") ? url : url + "/";
+			feed = feedId;
+			this.type = type;
+			session = Encoding.ASCII.GetString(Download(this.url + "session"));
+		}
+
+		public override PlaybackCapabilities Capabilities
+		{
+			get
+			{
+				return PlaybackCapabilities.Forward | PlaybackCapabilities.Backward | PlaybackCapabilities.ExactFrame |
+					PlaybackCapabilities.MultiplePlayback | PlaybackCapabilities.AlarmOnlyPlayback | PlaybackCapabilities.Enhancement |
+					PlaybackCapabilities.VideoDump;
+			}
+		}
+
+		public override IEnumerable<DateTime> AvailableDates
+		{
+			get { return Lines(Address(null, "dates", "")).Select(line => DateTime.ParseExact(line, "yyyy-MM-dd", CultureInfo.InvariantCulture)).ToList(); }
+		}
+
+		/// <summary>
+		/// The server lists a day's frames by name, HHmmssfff, with an m after a motion frame's.
+		/// </summary>
+		internal override List<Frame> ReadDay(DateTime date)
+		{
+			return Lines(Address(date, "frames", "")).Select(name => new Frame
+			{
+				Location = name.TrimEnd('m'),
+				Motion = name.EndsWith("m"),
+				Time = date + DateTime.ParseExact(name.TrimEnd('m'), "HHmmssfff", CultureInfo.InvariantCulture).TimeOfDay
+			}).ToList();
+		}
+
+		internal override DateTime[] ReadTripwire(DateTime date)
+		{
+			return Lines(Address(date, "tripwire", "")).Select(line => date + TimeSpan.ParseExact(line, @"hh\:mm\:ss\.fff", CultureInfo.InvariantCulture)).ToArray();
+		}
+
+		internal override List<Frame> ReadClips(DateTime date)
+		{
+			return new List<Frame>();
+		}
+
+		internal override Bitmap ReadFrame(Frame frame, bool followsOn)
+		{
+			byte[] jpeg = null;
+			if (type == RemotePlaybackStreamType.MJPEG && followsOn)
+				jpeg = FromStream(frame);
+			if (jpeg == null)
+				jpeg = Download(Address(frame.Time.Date, "frame", "&time=" + frame.Location));
+			using (Image image = Image.FromStream(new MemoryStream(jpeg)))
+				return new Bitmap(image);
+		}
+
+		/// <summary>
+		/// Downloads the server's video of the frames from start to end, unless it is larger
+		/// than the size limit.
+		/// </summary>
+		public override void CreateVideo(TimeSpan start, TimeSpan end, string filename, int sizeLimit, ProgressCallback progressCallback)
+		{
+			string times = "&start=" + FrameName(start) + "&end=" + FrameName(end);
+			using (WebResponse response = Open(Address(FullTime.Date, "video", times)))
+			{
+				if (response.ContentLength > sizeLimit)
+					throw new VideoSizeLimitReachedException(sizeLimit, response.ContentLength, end);
+				using (Stream video = response.GetResponseStream())
+				using (FileStream file = File.Create(filename))
+				{
+					var buffer = new byte[65536];
+					int read;
+					while ((read = video.Read(buffer, 0, buffer.Length)) > 0)
+					{
+						file.Write(buffer, 0, read);
+						if (progressCallback((int)(file.Length * 100 / Math.Max(1, response.ContentLength)), "Downloading the video from the server"))
+							break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Ends the session on the server.
+		/// </summary>
+		public void TerminateSession()
+		{
+			CloseStream();
+			if (session == null)
+				return;
+			try
+			{
+				Download(url + "session/close?session=" + session);
+			}
+			catch (Exception)
+			{
+				// A session the server has already dropped needs no ending.
+			}
+			session = null;
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			TerminateSession();
+		}
+
+		private static string FrameName(TimeSpan time)
+		{
+			return time.ToString("hhmmssfff", CultureInfo.InvariantCulture);
+		}
+
+		private string Address(DateTime? date, string what, string query)
+		{
+			return url + "feeds/" + Uri.EscapeDataString(feed) + "/" + (date == null ? "" : date.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "/") +
+				what + "?session=" + session + query;
+		}
+
+		/// <summary>
+		/// The frame from the MJPEG stream, which is opened at the frame unless it is still
+		/// before it; null when the stream doesn't hold it.
+		/// </summary>
+		private byte[] FromStream(Frame frame)
+		{
+			if (stream != null && String.CompareOrdinal(streamTime, frame.Location) >= 0)
+				CloseStream();
+			if (stream == null)
+			{
+				streamResponse = Open(Address(frame.Time.Date, "stream", "&from=" + frame.Location));
+				stream = streamResponse.GetResponseStream();
+			}
+			while (true)
+			{
+				// A part: a boundary line, headers, an empty line and the JPEG.
+				string line;
+				while ((line = ReadLine()) == "")
+				{
+				}
+				var headers = new Dictionary<string, string>();
+				while (!String.IsNullOrEmpty(line = ReadLine()))
+				{
+					string[] header = line.Split(new[] { ':' }, 2);
+					headers[header[0].Trim()] = header[1].Trim();
+				}
+				if (line == null)
+					break;
+				var jpeg = new byte[int.Parse(headers["Content-Length"])];
+				for (int read = 0, count; read < jpeg.Length; read += count)
+				{
+					if ((count = stream.Read(jpeg, read, jpeg.Length - read)) == 0)
+						throw new EndOfStreamException("The stream ended inside a frame.");
+				}
+				streamTime = headers["X-Frame-Time"];
+				if (streamTime == frame.Location)
+					return jpeg;
+				if (String.CompareOrdinal(streamTime, frame.Location) > 0)
+					break;
+			}
+			CloseStream();
+			return null;
+		}
+
+		private string ReadLine()
+		{
+			var line = new StringBuilder();
+			for (int c = stream.ReadByte(); c != '\n'; c = stream.ReadByte())
+			{
+				if (c < 0)
+					return null;
+				if (c != '\r')
+					line.Append((char)c);
+			}
+			return line.ToString();
+		}
+
+		private void CloseStream()
+		{
+			stream?.Dispose();
+			streamResponse?.Dispose();
+			stream = null;
+			streamResponse = null;
+		}
+
+		private IEnumerable<string> Lines(string address)
+		{
+			return Encoding.ASCII.GetString(Download(address)).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Trim());
+		}
+
+		/// <summary>
+		/// A request to the server; a session it has dropped gives RemoteSessionExpiredException,
+		/// and a video it can't make VideoGenerationException with its reason.
+		/// </summary>
+		private WebResponse Open(string address)
+		{
+			try
+			{
+				return WebRequest.Create(address).GetResponse();
+			}
+			catch (WebException e) when (e.Response is HttpWebResponse response)
+			{
+				string reason = new StreamReader(response.GetResponseStream()).ReadToEnd();
+				if (response.StatusCode == HttpStatusCode.Forbidden)
+					throw new RemoteSessionExpiredException("The playback session has expired: " + reason);
+				if (address.Contains("/video?"))
+					throw new VideoGenerationException(reason);
+				throw;
+			}
+		}
+
+		private byte[] Download(string address)
+		{
+			using (WebResponse response = Open(address))
+			using (Stream data = response.GetResponseStream())
+			{
+				var copy = new MemoryStream();
+				data.CopyTo(copy);
+				return copy.ToArray();
+			}
+		}
+	}
+}
