@@ -16,7 +16,6 @@ using Microsoft.Win32;
 namespace lanleDex.Playback.Viewer {
     internal class PlaybackWindow:iCatcherForm {
         private Playback playback;
-	    private RemoteTesting myRemote;
         private bool zoomWindow;
         private bool blockImageResize;
         /// <summary>
@@ -81,22 +80,7 @@ namespace lanleDex.Playback.Viewer {
                     User32.SendMessage(Program.ConsoleHandle, Messages.VIEWER, Handle, IntPtr.Zero);
                 }
 
-                switch(Program.Info[0].Type) {
-                    case PlaybackInfoType.Auto:
-                        playback = Playback.GetPlaybackObject(Program.Info[0].Params[0]);
-                        break;
-                    case PlaybackInfoType.Source:
-                        playback = new ImgSource(Program.Info[0].Params[0], Program.Info[0].Params[1]);
-                        break;
-                    case PlaybackInfoType.Classic:
-                        playback = new Classic(Program.Info[0].Params[0]);
-                        break;
-                    case PlaybackInfoType.Remote:
-                        RemotePlaybackStreamType type =
-                            (RemotePlaybackStreamType)Enum.Parse(typeof(RemotePlaybackStreamType), Program.Info[0].Params[1]);
-                        playback = new Remote(Program.Info[0].Params[0], Program.Info[0].FeedID, type);
-                        break;
-                }
+                playback = Program.Info[0].CreatePlayback();
                 playback.NewImage += playback_NewImage;
                 playback.LoadingStarted += playback_LoadingStarted;
                 playback.LoadingFinished += playback_LoadingFinished;
@@ -122,17 +106,7 @@ namespace lanleDex.Playback.Viewer {
                 Show();
 
                 // We want to end up at the last date the console was at
-                List<DateTime> dates = new List<DateTime>(playback.AvailableDates);
-                // First and Last need at least one available date; otherwise the requested date is
-                // used as is.
-                if(Program.LoadDate == LoadDateValues.First && dates.Count >= 1) {
-                    playback.Load(dates[0]);
-                } else if(Program.LoadDate == LoadDateValues.Last && dates.Count >= 1) {
-                    playback.Load(dates[dates.Count - 1]);
-                } else {
-                    // the date may not be valid, but the playback object will handle that
-                    playback.Load(Program.LoadDateRequested);
-                }
+                Program.LoadRequestedDate(playback);
 
                 // size if necessary
                 if(needsInitialSize) {
@@ -907,12 +881,6 @@ namespace lanleDex.Playback.Viewer {
                 // tell the main program that we closed, to clean up our mess
                 User32.SendMessage(Program.ConsoleHandle, Messages.VIEWER_CLOSED, Handle, IntPtr.Zero);
             }
-        }
-
-        private void button1_Click(object sender, EventArgs e)
-        {
-			myRemote = new RemoteTesting();
-	        myRemote.createRemoteVideo("{0F7FBEF8-21B2-43F1-ACC3-6D097CFC76D2}", "2016-10-26 08:02:51",  "2016-10-26 08:03:00", "C:/Users/Sample.User/Videos/shouldntwork2.avi");
         }
 
         private IContainer components;

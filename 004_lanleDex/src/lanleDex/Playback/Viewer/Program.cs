@@ -253,6 +253,24 @@ namespace lanleDex.Playback.Viewer
 		}
 
 		/// <summary>
+		/// Loads the date that the command line asks for.
+		/// </summary>
+		public static void LoadRequestedDate(Playback playback)
+		{
+			List<DateTime> dates = new List<DateTime>(playback.AvailableDates);
+			// First and Last need at least one available date; otherwise the requested date is
+			// used as is.
+			if(LoadDate == LoadDateValues.First && dates.Count >= 1) {
+				playback.Load(dates[0]);
+			} else if(LoadDate == LoadDateValues.Last && dates.Count >= 1) {
+				playback.Load(dates[dates.Count - 1]);
+			} else {
+				// the date may not be valid, but the playback object will handle that
+				playback.Load(LoadDateRequested);
+			}
+		}
+
+		/// <summary>
 		/// True when the argument begins with - or /, the two option prefixes accepted above.
 		/// </summary>
 		private static bool IsParameter(string arguement)
@@ -291,6 +309,25 @@ namespace lanleDex.Playback.Viewer
 		{
 			this.Type = type;
 			this.Params = parameters;
+		}
+
+		/// <summary>
+		/// The playback of this source.
+		/// </summary>
+		public Playback CreatePlayback()
+		{
+			switch(Type) {
+				case PlaybackInfoType.Auto:
+					return Playback.GetPlaybackObject(Params[0]);
+				case PlaybackInfoType.Source:
+					return new ImgSource(Params[0], Params[1]);
+				case PlaybackInfoType.Classic:
+					return new Classic(Params[0]);
+				default:
+					RemotePlaybackStreamType type =
+						(RemotePlaybackStreamType)Enum.Parse(typeof(RemotePlaybackStreamType), Params[1]);
+					return new Remote(Params[0], FeedID, type);
+			}
 		}
 	}
 }
