@@ -112,6 +112,7 @@ namespace lanleDex.Playback.Viewer
 							pendingPlaybackInfo.FeedID = pendingFeedID;
 							pendingPlaybackInfo.FeedName = pendingFeedName;
 							pendingPlaybackInfo = null;
+							pendingFeedID = pendingFeedName = String.Empty;
 						}
 						a += 2;
 						break;
@@ -137,6 +138,7 @@ namespace lanleDex.Playback.Viewer
 							pendingPlaybackInfo.FeedID = pendingFeedID;
 							pendingPlaybackInfo.FeedName = pendingFeedName;
 							pendingPlaybackInfo = null;
+							pendingFeedID = pendingFeedName = String.Empty;
 						}
 						a++;
 						break;
@@ -154,6 +156,7 @@ namespace lanleDex.Playback.Viewer
 							pendingPlaybackInfo.FeedID = pendingFeedID;
 							pendingPlaybackInfo.FeedName = pendingFeedName;
 							pendingPlaybackInfo = null;
+							pendingFeedID = pendingFeedName = String.Empty;
 						}
 
 						a++;
@@ -198,6 +201,7 @@ namespace lanleDex.Playback.Viewer
 							pendingPlaybackInfo.FeedID = pendingFeedID;
 							pendingPlaybackInfo.FeedName = pendingFeedName;
 							pendingPlaybackInfo = null;
+							pendingFeedID = pendingFeedName = String.Empty;
 						}
 
 						// Advances past the URL, and past the stream type only when one was
