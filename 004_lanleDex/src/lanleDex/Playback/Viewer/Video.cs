@@ -72,8 +72,10 @@ namespace lanleDex.Playback.Viewer {
 
         private void SetCreating(bool on) {
             creating = on;
-            cancelled = false;
-            Progress.Value = 0;
+            if(on) {
+                cancelled = false;
+                Progress.Value = 0;
+            }
             foreach(Control control in new Control[] { StartTime, EndTime, FileName, SizeLimit, FrameRate, Codec, Create }) {
                 control.Enabled = !on;
             }
