@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Media;
@@ -183,16 +182,19 @@ namespace lanleDex.Playback.Tests
                 Assert.Equal(new Size(480, 360), copy.Size);
             Assert.True(Clipboard.ContainsImage());
 
-            List<string> messages = Ui.Messages(() => Click("ToolbarPrint"));
-            Assert.True(messages.Count == 0 || messages.Single().StartsWith("There was an error printing the image"), String.Join(",", messages));
-            var page = new Bitmap(500, 420);
-            using (Graphics g = Graphics.FromImage(page))
-                typeof(PlaybackWindow).GetMethod("PrintPageContent", Ui.Hidden).Invoke(window, new object[] { null, new PrintPageEventArgs(g, Rectangle.Empty, Rectangle.Empty, null) });
-            Assert.InRange(page.GetPixel(240, 100).B, Color.Navy.B - 10, Color.Navy.B + 10);
+            // Printed by CUPS to its PDF printer, into ~/PDF.
+            string printed = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            Directory.CreateDirectory(printed);
+            int count = Directory.GetFiles(printed).Length;
+            Assert.Empty(Ui.Messages(() => Click("ToolbarPrint")));
+            Assert.True(Ui.Until(() => Directory.GetFiles(printed).Length > count, 30000));
+            Assert.InRange(new FileInfo(Directory.GetFiles(printed).OrderBy(File.GetLastWriteTime).Last()).Length, 10000, 10000000);
 
             string marker = Path.GetTempFileName(), gallery = Path.GetTempFileName();
             File.WriteAllText(gallery, "#!/bin/sh\necho \"$1\" > " + marker + "\n");
             Process.Start("chmod", "+x " + gallery).WaitForExit();
+            // Mono keeps this process's registry in a folder of the test's own.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N")));
             RegistryKey components = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\dorraNo\Components");
             components.SetValue("GalleryViewer", gallery);
             try
