@@ -264,14 +264,13 @@ namespace lanleDex.Playback.Viewer
 			List<DateTime> dates = new List<DateTime>(playback.AvailableDates);
 			// First and Last need at least one available date; otherwise the requested date is
 			// used as is.
-			if(LoadDate == LoadDateValues.First && dates.Count >= 1) {
+			if (LoadDate == LoadDateValues.First && dates.Count >= 1)
 				playback.Load(dates[0]);
-			} else if(LoadDate == LoadDateValues.Last && dates.Count >= 1) {
+			else if (LoadDate == LoadDateValues.Last && dates.Count >= 1)
 				playback.Load(dates[dates.Count - 1]);
-			} else {
+			else
 				// the date may not be valid, but the playback object will handle that
 				playback.Load(LoadDateRequested);
-			}
 		}
 
 		/// <summary>
@@ -320,7 +319,8 @@ namespace lanleDex.Playback.Viewer
 		/// </summary>
 		public Playback CreatePlayback()
 		{
-			switch(Type) {
+			switch (Type)
+			{
 				case PlaybackInfoType.Auto:
 					return Playback.GetPlaybackObject(Params[0]);
 				case PlaybackInfoType.Source:
