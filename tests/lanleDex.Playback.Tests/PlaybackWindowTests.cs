@@ -93,6 +93,14 @@ namespace lanleDex.Playback.Tests
             Ui.Find<DateTimePicker>(control, "TimeControl").Value = new DateTime(2026, 12, 1, 17, 45, 5, 500);
             Ui.Find<Button>(control, "TimeGoto").PerformClick();
             Assert.Equal(new DateTime(2026, 12, 1, 17, 45, 5), Playback.FullTime);
+            var date = Ui.Find<DateTimePickerEx>(control, "DateControl");
+            Assert.Equal(new[] { Day }, date.BoldedDates);
+            date.Value = Day.AddDays(1);
+            Assert.Equal("There is no data to play back for this date.", Ui.Messages(() => Ui.Find<Button>(control, "TimeGoto").PerformClick()).Single());
+            Assert.Equal(Day.AddDays(1), Playback.FullTime);
+            date.Value = Day;
+            Ui.Raise(date, "OnCloseUp", EventArgs.Empty);
+            Assert.Equal(Day.AddHours(9), Playback.FullTime);
 
             Click("LoopPlay");
             Assert.Equal(5u, Playback.LoopCount);
