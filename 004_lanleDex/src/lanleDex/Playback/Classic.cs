@@ -16,7 +16,6 @@ namespace lanleDex.Playback
 	public class Classic : Playback
 	{
 		private readonly string folder;
-		private bool hasClips;
 
 		public Classic(string folder)
 		{
@@ -29,7 +28,7 @@ namespace lanleDex.Playback
 			{
 				return PlaybackCapabilities.Forward | PlaybackCapabilities.Backward | PlaybackCapabilities.ExactFrame |
 					PlaybackCapabilities.MultiplePlayback | PlaybackCapabilities.AlarmOnlyPlayback | PlaybackCapabilities.Enhancement |
-					PlaybackCapabilities.VideoSequence | (hasClips ? PlaybackCapabilities.Audio : PlaybackCapabilities.None);
+					PlaybackCapabilities.VideoSequence | (Clips.Count > 0 ? PlaybackCapabilities.Audio : PlaybackCapabilities.None);
 			}
 		}
 
@@ -61,9 +60,7 @@ namespace lanleDex.Playback
 
 		internal override List<Frame> ReadClips(DateTime date)
 		{
-			List<Frame> clips = Files(date, "*.wav");
-			hasClips = clips.Count > 0;
-			return clips;
+			return Files(date, "*.wav");
 		}
 
 		internal override Bitmap ReadFrame(Frame frame, bool followsOn)

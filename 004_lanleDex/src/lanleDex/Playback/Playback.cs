@@ -46,7 +46,7 @@ namespace lanleDex.Playback
 		private DateTime date;
 		internal List<Frame> Frames = new List<Frame>();
 		private DateTime[] tripwire = new DateTime[0];
-		private List<Frame> clips = new List<Frame>();
+		internal List<Frame> Clips = new List<Frame>();
 		private int current = -1;
 		private Bitmap image;
 		private bool playing;
@@ -115,14 +115,14 @@ namespace lanleDex.Playback
 			this.date = date.Date;
 			Frames = new List<Frame>();
 			tripwire = new DateTime[0];
-			clips = new List<Frame>();
+			Clips = new List<Frame>();
 			current = -1;
 			image = null;
 			try
 			{
 				Frames = ReadDay(this.date);
 				tripwire = ReadTripwire(this.date);
-				clips = ReadClips(this.date);
+				Clips = ReadClips(this.date);
 			}
 			finally
 			{
@@ -235,8 +235,8 @@ namespace lanleDex.Playback
 			}
 			else
 			{
-				for (int i = 0; i < count && Next(frame, direction) >= 0; i++)
-					frame = Next(frame, direction);
+				for (int i = 0, next; i < count && (next = Next(frame, direction)) >= 0; i++)
+					frame = next;
 			}
 			if (frame >= 0 && frame != current)
 				MoveTo(frame, false);
@@ -473,7 +473,7 @@ namespace lanleDex.Playback
 			NewImage?.Invoke(this, EventArgs.Empty);
 			if (Audio && followsOn)
 			{
-				foreach (Frame clip in clips.Where(clip => clip.Time > from && clip.Time <= FullTime))
+				foreach (Frame clip in Clips.Where(clip => clip.Time > from && clip.Time <= FullTime))
 				{
 					var sound = new SoundPlayer(clip.Location);
 					sounds.Add(sound);

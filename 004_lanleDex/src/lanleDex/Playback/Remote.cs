@@ -90,7 +90,17 @@ namespace lanleDex.Playback
 		public override void CreateVideo(TimeSpan start, TimeSpan end, string filename, int sizeLimit, ProgressCallback progressCallback)
 		{
 			string times = "&start=" + FrameName(start) + "&end=" + FrameName(end);
-			using (WebResponse response = Open(Address(FullTime.Date, "video", times)))
+			WebResponse response;
+			try
+			{
+				response = Open(Address(FullTime.Date, "video", times));
+			}
+			catch (WebException e) when ((e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound)
+			{
+				// The server says why it can't make the video.
+				throw new VideoGenerationException(new StreamReader(e.Response.GetResponseStream()).ReadToEnd());
+			}
+			using (response)
 			{
 				if (response.ContentLength > sizeLimit)
 					throw new VideoSizeLimitReachedException(sizeLimit, response.ContentLength, end);
@@ -216,8 +226,7 @@ namespace lanleDex.Playback
 		}
 
 		/// <summary>
-		/// A request to the server; a session it has dropped gives RemoteSessionExpiredException,
-		/// and a video it can't make VideoGenerationException with its reason.
+		/// A request to the server; a session it has dropped gives RemoteSessionExpiredException.
 		/// </summary>
 		private WebResponse Open(string address)
 		{
@@ -225,14 +234,9 @@ namespace lanleDex.Playback
 			{
 				return WebRequest.Create(address).GetResponse();
 			}
-			catch (WebException e) when (e.Response is HttpWebResponse response)
+			catch (WebException e) when ((e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Forbidden)
 			{
-				string reason = new StreamReader(response.GetResponseStream()).ReadToEnd();
-				if (response.StatusCode == HttpStatusCode.Forbidden)
-					throw new RemoteSessionExpiredException("The playback session has expired: " + reason);
-				if (address.Contains("/video?"))
-					throw new VideoGenerationException(reason);
-				throw;
+				throw new RemoteSessionExpiredException("The playback session has expired: " + new StreamReader(e.Response.GetResponseStream()).ReadToEnd());
 			}
 		}
 
