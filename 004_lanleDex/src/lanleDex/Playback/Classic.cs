@@ -54,8 +54,7 @@ namespace lanleDex.Playback
 			string file = Path.Combine(Day(date), "tripwire.txt");
 			if (!File.Exists(file))
 				return new DateTime[0];
-			return File.ReadAllLines(file).Where(line => line.Trim() != "")
-				.Select(line => date + TimeSpan.ParseExact(line.Trim(), @"hh\:mm\:ss\.fff", CultureInfo.InvariantCulture)).OrderBy(time => time).ToArray();
+			return Crossings(date, File.ReadAllLines(file));
 		}
 
 		internal override List<Frame> ReadClips(DateTime date)
@@ -65,8 +64,7 @@ namespace lanleDex.Playback
 
 		internal override Bitmap ReadFrame(Frame frame, bool followsOn)
 		{
-			using (Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(frame.Location))))
-				return new Bitmap(image);
+			return Decode(File.ReadAllBytes(frame.Location));
 		}
 
 		private string Day(DateTime date)
@@ -79,17 +77,10 @@ namespace lanleDex.Playback
 		/// </summary>
 		private List<Frame> Files(DateTime date, string pattern)
 		{
-			var frames = new List<Frame>();
 			if (!Directory.Exists(Day(date)))
-				return frames;
-			foreach (string file in Directory.GetFiles(Day(date), pattern))
-			{
-				string name = Path.GetFileNameWithoutExtension(file);
-				bool motion = name.EndsWith("m");
-				if (DateTime.TryParseExact(motion ? name.Substring(0, name.Length - 1) : name, "HHmmssfff", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime time))
-					frames.Add(new Frame { Time = date + time.TimeOfDay, Motion = motion, Location = file });
-			}
-			return frames.OrderBy(frame => frame.Time).ToList();
+				return new List<Frame>();
+			return Directory.GetFiles(Day(date), pattern).Select(file => Named(date, Path.GetFileNameWithoutExtension(file), file))
+				.Where(frame => frame != null).OrderBy(frame => frame.Time).ToList();
 		}
 	}
 

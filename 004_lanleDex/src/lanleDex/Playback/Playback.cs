@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Media;
@@ -104,6 +105,33 @@ namespace lanleDex.Playback
 		/// that the frame comes straight after the one read before, going forward.
 		/// </summary>
 		internal abstract Bitmap ReadFrame(Frame frame, bool followsOn);
+
+		/// <summary>
+		/// The frame of a day that a name tells: its time of day, HHmmssfff, with an m after it for
+		/// a frame recorded on motion; null for another name.
+		/// </summary>
+		internal static Frame Named(DateTime date, string name, string location)
+		{
+			string time = name.TrimEnd('m');
+			if (!DateTime.TryParseExact(time, "HHmmssfff", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsed))
+				return null;
+			return new Frame { Time = date + parsed.TimeOfDay, Motion = time.Length < name.Length, Location = location };
+		}
+
+		/// <summary>
+		/// A day's tripwire crossings, a line each as HH:mm:ss.fff, in time order.
+		/// </summary>
+		internal static DateTime[] Crossings(DateTime date, IEnumerable<string> lines)
+		{
+			return lines.Select(line => line.Trim()).Where(line => line != "")
+				.Select(line => date + TimeSpan.ParseExact(line, @"hh\:mm\:ss\.fff", CultureInfo.InvariantCulture)).OrderBy(time => time).ToArray();
+		}
+
+		internal static Bitmap Decode(byte[] jpeg)
+		{
+			using (Image image = Image.FromStream(new MemoryStream(jpeg)))
+				return new Bitmap(image);
+		}
 
 		/// <summary>
 		/// Reads a day and shows its first frame; a day without frames leaves HasImages false.

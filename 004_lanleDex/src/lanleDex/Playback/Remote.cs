@@ -54,17 +54,12 @@ namespace lanleDex.Playback
 		/// </summary>
 		internal override List<Frame> ReadDay(DateTime date)
 		{
-			return Lines(Address(date, "frames", "")).Select(name => new Frame
-			{
-				Location = name.TrimEnd('m'),
-				Motion = name.EndsWith("m"),
-				Time = date + DateTime.ParseExact(name.TrimEnd('m'), "HHmmssfff", CultureInfo.InvariantCulture).TimeOfDay
-			}).ToList();
+			return Lines(Address(date, "frames", "")).Select(name => Named(date, name, name.TrimEnd('m'))).ToList();
 		}
 
 		internal override DateTime[] ReadTripwire(DateTime date)
 		{
-			return Lines(Address(date, "tripwire", "")).Select(line => date + TimeSpan.ParseExact(line, @"hh\:mm\:ss\.fff", CultureInfo.InvariantCulture)).ToArray();
+			return Crossings(date, Lines(Address(date, "tripwire", "")));
 		}
 
 		internal override List<Frame> ReadClips(DateTime date)
@@ -79,8 +74,7 @@ namespace lanleDex.Playback
 				jpeg = FromStream(frame);
 			if (jpeg == null)
 				jpeg = Download(Address(frame.Time.Date, "frame", "&time=" + frame.Location));
-			using (Image image = Image.FromStream(new MemoryStream(jpeg)))
-				return new Bitmap(image);
+			return Decode(jpeg);
 		}
 
 		/// <summary>
