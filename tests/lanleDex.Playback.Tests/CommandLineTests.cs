@@ -9,12 +9,19 @@ namespace lanleDex.Playback.Tests
 {
     /// <summary>
     /// Run as "mono lanleDex.Playback.Tests.exe arguments": reads the arguments as the viewer's
-    /// command line and prints what the viewer would do with them.
+    /// command line and prints what the viewer would do with them; with HARNESS_START set, starts
+    /// the viewer on them, answers its message boxes and prints them and its exit code.
     /// </summary>
     static class CommandLineHarness
     {
         static void Main()
         {
+            if (Environment.GetEnvironmentVariable("HARNESS_START") != null)
+            {
+                foreach (string message in Ui.Messages(() => Console.WriteLine("exit " + Program.Main()), after: 0))
+                    Console.WriteLine("message: " + message);
+                return;
+            }
             bool accepted = false;
             foreach (string message in Ui.Messages(() => accepted = (bool)typeof(Program).GetMethod("ProcessCommandLine", Ui.Hidden).Invoke(null, null), after: 0))
                 Console.WriteLine("message: " + message);
@@ -27,16 +34,21 @@ namespace lanleDex.Playback.Tests
 
     public class CommandLineTests
     {
-        static string[] Run(string arguments)
+        static string[] Run(string arguments, bool start = false)
         {
-            var harness = Process.Start(new ProcessStartInfo("mono", "lanleDex.Playback.Tests.exe " + arguments)
+            var info = new ProcessStartInfo("mono", "lanleDex.Playback.Tests.exe " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
-            });
+            };
+            if (start)
+                info.EnvironmentVariables["HARNESS_START"] = "1";
+            var harness = Process.Start(info);
+            // A start that never ends is stopped, and prints no exit code.
+            if (!harness.WaitForExit(30000))
+                harness.Kill();
             string output = harness.StandardOutput.ReadToEnd();
-            harness.WaitForExit();
             return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
@@ -66,6 +78,14 @@ namespace lanleDex.Playback.Tests
             string[] output = Run(arguments);
             Assert.Equal("message: " + message, output[0]);
             Assert.Equal("refused", output[1]);
+        }
+
+        [Fact]
+        public void ARefusedStartShowsWhyAndExits()
+        {
+            string[] output = Run("/r http://127.0.0.1:18609 /f feed1 A", true);
+            Assert.Equal("exit 0", output.FirstOrDefault());
+            Assert.Equal("message: There was a problem loading the playback:", output.Skip(1).Single(line => line.StartsWith("message:")).TrimEnd());
         }
 
         [Fact]

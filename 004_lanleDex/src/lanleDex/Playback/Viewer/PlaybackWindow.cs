@@ -59,18 +59,19 @@ namespace lanleDex.Playback.Viewer {
             // Border thickness of the 3D frame, used to turn client sizes into control sizes. A
             // 2-pixel border on each side gives 4x4.
             imageBorderSize = ImageFrame.Size - ImageFrame.ClientSize;
+
+            // With no console handle the viewer runs standalone, so it takes a normal taskbar
+            // entry, sizable border and minimize box. Set before the window exists, as changing
+            // them later recreates it.
+            if(Program.ConsoleHandle == IntPtr.Zero) {
+                ShowInTaskbar = true;
+                FormBorderStyle = FormBorderStyle.Sizable;
+                MinimizeBox = true;
+            }
         }
 
         private void PlaybackWindow_Load(object sender, EventArgs e) {
             try {
-                // With no console handle the viewer runs standalone, so it takes a normal taskbar
-                // entry, sizable border and minimize box.
-                if(Program.ConsoleHandle == IntPtr.Zero) {
-                    ShowInTaskbar = true;
-                    FormBorderStyle = FormBorderStyle.Sizable;
-                    MinimizeBox = true;
-                }
-
                 Text = Program.Info[0].FeedName + " - Playback";
 
                 // tell our parent that we're alive
