@@ -179,6 +179,9 @@ namespace lanleDex.Playback.Tests
             playback.Play(PlaybackDirection.Forward);
             Assert.True(Ui.Until(() => stops == 1));
             Assert.Single(failures);
+            Assert.Equal(At(0), playback.FullTime);
+            File.Copy(Path.Combine(folder, "2026-12-01", "100000000.jpg"), Path.Combine(folder, "2026-12-01", "100000100.jpg"), true);
+            playback.Seek(PlaybackDirection.Forward, false, 1);
             Assert.Equal(At(100), playback.FullTime);
         }
 

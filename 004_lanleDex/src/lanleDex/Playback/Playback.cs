@@ -481,7 +481,6 @@ namespace lanleDex.Playback
 		private void MoveTo(int frame, bool followsOn)
 		{
 			DateTime from = FullTime;
-			current = frame;
 			renderingPaused = false;
 			try
 			{
@@ -497,6 +496,7 @@ namespace lanleDex.Playback
 					Stop();
 				return;
 			}
+			current = frame;
 			NewTime?.Invoke(this, new NewTimeEventArgs(FullTime));
 			NewImage?.Invoke(this, EventArgs.Empty);
 			if (Audio && followsOn)
