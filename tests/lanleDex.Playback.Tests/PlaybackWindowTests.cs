@@ -110,6 +110,20 @@ namespace lanleDex.Playback.Tests
         }
 
         [Fact]
+        public void GotoAnotherDayKeepsTheTimeTyped()
+        {
+            string folder = Ui.Recording("2026-12-01/100000000", "2026-12-01/100003000", "2026-12-02/080000000");
+            Ui.Sources(LoadDateValues.Last, Ui.Source(PlaybackInfoType.Classic, "feed1", "Front door", folder));
+            window = new PlaybackWindow();
+            window.Show();
+            var control = Find<PlaybackControl>("PlaybackControls");
+            Ui.Find<DateTimePickerEx>(control, "DateControl").Value = Day;
+            Ui.Find<DateTimePicker>(control, "TimeControl").Value = Day.AddHours(10).AddSeconds(3);
+            Ui.Find<Button>(control, "TimeGoto").PerformClick();
+            Assert.Equal(Day.AddHours(10).AddSeconds(3), Playback.FullTime);
+        }
+
+        [Fact]
         public void TimelineSnapsToTripwireCrossings()
         {
             Open();

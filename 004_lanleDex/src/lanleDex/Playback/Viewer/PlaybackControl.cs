@@ -190,6 +190,8 @@ namespace lanleDex.Playback.Viewer
             {
                 if ( playback != null )
                 {
+                    // Read before a new day's first frame overwrites the time field.
+                    TimeSpan time = TimeControl.Value.TimeOfDay;
                     if ( newDate != DateTime.MinValue.Date )
                     {
                         // The day is only reloaded when it differs from the one playing; then the
@@ -198,7 +200,7 @@ namespace lanleDex.Playback.Viewer
                             playback.Load( newDate );
                     }
 
-                    playback.Time = TimeControl.Value.TimeOfDay;
+                    playback.Time = time;
                 }
             }
             catch ( Exception exception )
