@@ -244,7 +244,7 @@ namespace lanleDex.Playback.Viewer
 						break;
 					case "/?": case "-?":
 						MessageBox.Show(
-							"Playback.exe [/c hwnd] [/m] [/d oldest|newest|date] {[/p folder]|[/s folder source]|[/r baseurl [jpeg|ipeg|h264]]|[/o folder] /f feedid name}"
+							"Playback.exe [/c hwnd] [/m] [/d oldest|newest|date] {[/p folder]|[/s folder source]|[/r baseurl [mjpeg|jpeg|h264]]|[/o folder] /f feedid name}"
 						);
 						return false;
 					default:
