@@ -15,11 +15,24 @@ namespace lanleDex.Playback.Tests
             Ui.Close(window);
         }
 
+        void Open(LoadDateValues date)
+        {
+            Ui.Sources(date, Ui.Source(PlaybackInfoType.Source, "feed1", "Front door", Ui.Sample, "feed1"), Ui.Source(PlaybackInfoType.Source, "feed2", "Yard", Ui.Sample, "feed2"));
+            window = new SyncPlaybackWindow();
+        }
+
+        [Fact]
+        public void TellsOfADayWithoutData()
+        {
+            Open(LoadDateValues.Specific);
+            Program.LoadDateRequested = new DateTime(2030, 1, 1);
+            Assert.Equal("There is no data to play back for this date.", Ui.Messages(() => window.Show()).Single());
+        }
+
         [Fact]
         public void PlaysItsSourcesTogether()
         {
-            Ui.Sources(LoadDateValues.First, Ui.Source(PlaybackInfoType.Source, "feed1", "Front door", Ui.Sample, "feed1"), Ui.Source(PlaybackInfoType.Source, "feed2", "Yard", Ui.Sample, "feed2"));
-            window = new SyncPlaybackWindow();
+            Open(LoadDateValues.First);
             window.Show();
             Assert.Equal(new[] { "Front door", "Yard" }, new[] { "Pane1", "Pane2" }.Select(pane => Ui.Find<GroupBox>(window, pane).Text));
             var playback = (SyncPlayback)Ui.Find<PlaybackControl>(window, "PlaybackControls").Playback;

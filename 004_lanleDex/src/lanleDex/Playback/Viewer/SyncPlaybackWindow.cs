@@ -38,24 +38,31 @@ namespace lanleDex.Playback.Viewer {
                 }
 
                 playback = new SyncPlayback(sources);
+                playback.LoadingFinished += playback_LoadingFinished;
                 PlaybackControls.Playback = playback;
                 Program.LoadRequestedDate(playback);
             } catch(Exception ex) {
-                MessageBox.Show(this, "There was a problem loading the playback:\r\n" + ex.Message, "Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, "There was a problem loading the playback:\r\n" + ex.Message, "iCatcher Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Close();
+            }
+        }
+
+        private void playback_LoadingFinished(object sender, EventArgs e) {
+            if(playback.HasImages == false) {
+                MessageBox.Show(this, "There is no data to play back for this date.", "iCatcher Playback", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
         private void playback_PlayException(object sender, PlayExceptionEventArgs e) {
             playback.Stop();
-            MessageBox.Show(this, "An error occurred while playing:\r\n" + e.Exception.Message, "Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, "An error occurred while playing:\r\n" + e.Exception.Message, "iCatcher Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
             if(e.Exception is RemoteSessionExpiredException) {
                 Close();
             }
         }
 
         private void PlaybackControls_ControlException(object sender, ControlExceptionEventArgs e) {
-            MessageBox.Show(this, e.Exception.Message, "Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(this, e.Exception.Message, "iCatcher Playback", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         private void SyncPlaybackWindow_FormClosed(object sender, FormClosedEventArgs e) {
