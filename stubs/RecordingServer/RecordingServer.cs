@@ -7,6 +7,7 @@
 //   /feeds/{feed}/{day}/tripwire              the day's tripwire crossings, HH:mm:ss.fff a line
 //   /feeds/{feed}/{day}/frame?time=HHmmssfff  one frame, as JPEG
 //   /feeds/{feed}/{day}/stream?from=HHmmssfff the frames from that time on, as a multipart MJPEG stream
+//   /feeds/{feed}/{day}/h264?from=HHmmssfff   the frames from that time on, as an H.264 stream (ffmpeg, libx264)
 //   /feeds/{feed}/{day}/video?start=..&end=.. an AVI (Motion JPEG, 5 frames a second) of that range
 // Every request but /session carries session=id; a session unknown, closed or idle for longer
 // than the idle time is refused with 403.
@@ -14,12 +15,14 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using AviFile;
 
 static class RecordingServer
@@ -122,6 +125,35 @@ static class RecordingServer
 						output.Write(new byte[] { 13, 10 }, 0, 2);
 						Use(session);
 					}
+				}
+				break;
+			case "h264":
+				response.ContentType = "video/h264";
+				response.SendChunked = true;
+				using (Stream output = response.OutputStream)
+				using (Process encoder = Process.Start(new ProcessStartInfo("ffmpeg", "-loglevel error -probesize 32 -analyzeduration 0 -f image2pipe -c:v mjpeg -i pipe:0 " +
+					"-c:v libx264 -preset ultrafast -tune zerolatency -pix_fmt yuv420p -flush_packets 1 -f h264 pipe:1") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true }))
+				{
+					// The stream goes out as it is encoded; a client gone away stops the encoder.
+					Task sending = Task.Run(() =>
+					{
+						try
+						{
+							encoder.StandardOutput.BaseStream.CopyTo(output);
+						}
+						catch (Exception)
+						{
+							encoder.Kill();
+						}
+					});
+					foreach (var frame in frames.Where(frame => String.CompareOrdinal(frame.Key, context.Request.QueryString["from"]) >= 0))
+					{
+						byte[] jpeg = File.ReadAllBytes(frame.Value);
+						encoder.StandardInput.BaseStream.Write(jpeg, 0, jpeg.Length);
+						Use(session);
+					}
+					encoder.StandardInput.Close();
+					sending.Wait();
 				}
 				break;
 			case "video":

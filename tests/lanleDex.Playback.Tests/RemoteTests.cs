@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -99,10 +101,33 @@ namespace lanleDex.Playback.Tests
         }
 
         [Fact]
-        public void RefusesH264()
+        public void PlaysForwardOverTheH264Stream()
         {
-            Assert.StartsWith("H.264 streams can't be played here", Open("feed1", RemotePlaybackStreamType.H264));
-            Assert.True(window.IsDisposed);
+            Assert.Null(Open("feed1", RemotePlaybackStreamType.H264));
+            var shown = new List<(DateTime Time, Bitmap Image)>();
+            Playback.NewImage += (sender, e) => shown.Add((Playback.FullTime, (Bitmap)Playback.GetImage()));
+            Playback.Speed = 4;
+            Ui.Button(window, "PlayForwards").PerformClick();
+            Assert.True(Ui.Until(() => Playback.FullTime >= Day.AddHours(9).AddSeconds(7)));
+            Assert.NotNull(Ui.Field<Process>(Playback, "decoder"));
+
+            // Each frame shown is, of the recorded frames, nearest to the one of its time.
+            string[] recorded = Directory.GetFiles(Path.Combine(Ui.Sample, "feed1", "2026-12-01"), "0900*.jpg");
+            Assert.Equal(Enumerable.Range(1, 7).Select(second => Day.AddHours(9).AddSeconds(second)), shown.Take(7).Select(frame => frame.Time));
+            foreach (var frame in shown.Take(7))
+                Assert.Equal(frame.Time.ToString("HHmmssfff"), Path.GetFileNameWithoutExtension(recorded.OrderBy(file => Difference(frame.Image, file)).First()).TrimEnd('m'));
+        }
+
+        static int Difference(Bitmap image, string file)
+        {
+            using (var recorded = new Bitmap(file))
+            {
+                int sum = 0;
+                for (int x = 0; x < image.Width; x += 3)
+                    for (int y = 0; y < image.Height; y += 3)
+                        sum += Math.Abs(image.GetPixel(x, y).G - recorded.GetPixel(x, y).G);
+                return sum;
+            }
         }
     }
 }

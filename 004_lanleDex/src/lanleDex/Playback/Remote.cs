@@ -1,18 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace lanleDex.Playback
 {
 	/// <summary>
 	/// Plays a feed kept on a recording server, over HTTP, within a session that the server
 	/// opens. With JPEG it fetches frame by frame; with MJPEG forward play reads the frames from
-	/// one stream, and every other move fetches its frame alone. The server makes the videos.
+	/// one stream, and with H264 from one H.264 stream that ffmpeg decodes; every other move
+	/// fetches its frame alone. The server makes the videos.
 	/// </summary>
 	public class Remote : Playback
 	{
@@ -23,11 +26,14 @@ namespace lanleDex.Playback
 		private WebResponse streamResponse;
 		private Stream stream;
 		private string streamTime;
+		private Process decoder;
+		/// <summary>
+		/// The place in the day's frames of the next frame that the decoder gives.
+		/// </summary>
+		private int decoded;
 
 		public Remote(string url, string feedId, RemotePlaybackStreamType type)
 		{
-			if (type == RemotePlaybackStreamType.H264)
-				throw new PlaybackException("H.264 streams can't be played here: there is no H.264 decoder. Ask for MJPEG or JPEG instead.");
 			this.url = url.EndsWith("/") ? url : url + "/";
 			feed = feedId;
 			this.type = type;
@@ -69,6 +75,12 @@ namespace lanleDex.Playback
 
 		internal override Bitmap ReadFrame(Frame frame, bool followsOn)
 		{
+			if (type == RemotePlaybackStreamType.H264 && followsOn)
+			{
+				Bitmap image = FromDecoder(frame);
+				if (image != null)
+					return image;
+			}
 			byte[] jpeg = null;
 			if (type == RemotePlaybackStreamType.MJPEG && followsOn)
 				jpeg = FromStream(frame);
@@ -193,6 +205,78 @@ namespace lanleDex.Playback
 			return null;
 		}
 
+		/// <summary>
+		/// The frame decoded from the H.264 stream, which is opened at the frame unless it is still
+		/// before it; the decoded frames follow the day's frames in order from there. Null when the
+		/// stream ends before the frame.
+		/// </summary>
+		private Bitmap FromDecoder(Frame frame)
+		{
+			int index = Frames.IndexOf(frame);
+			if (decoder != null && decoded > index)
+				CloseStream();
+			if (decoder == null)
+			{
+				streamResponse = Open(Address(frame.Time.Date, "h264", "&from=" + frame.Location));
+				Stream h264 = streamResponse.GetResponseStream();
+				decoder = Process.Start(new ProcessStartInfo("ffmpeg", "-loglevel error -probesize 32 -analyzeduration 0 -f h264 -i pipe:0 -fps_mode passthrough -f image2pipe -c:v bmp pipe:1")
+				{
+					UseShellExecute = false,
+					RedirectStandardInput = true,
+					RedirectStandardOutput = true
+				});
+				Stream input = decoder.StandardInput.BaseStream;
+				// The stream goes to the decoder as it arrives, until it ends or is closed.
+				Task.Run(() =>
+				{
+					try
+					{
+						h264.CopyTo(input);
+						input.Close();
+					}
+					catch (Exception)
+					{
+					}
+				});
+				stream = decoder.StandardOutput.BaseStream;
+				decoded = index;
+			}
+			while (decoded <= index)
+			{
+				byte[] bitmap = ReadBitmap();
+				if (bitmap == null)
+					break;
+				if (decoded++ == index)
+					return Decode(bitmap);
+			}
+			CloseStream();
+			return null;
+		}
+
+		/// <summary>
+		/// The decoder's next frame, a BMP file, which gives its length after its "BM"; null at the
+		/// end.
+		/// </summary>
+		private byte[] ReadBitmap()
+		{
+			byte[] head = Fill(new byte[6], 0);
+			if (head == null)
+				return null;
+			var bitmap = new byte[BitConverter.ToInt32(head, 2)];
+			head.CopyTo(bitmap, 0);
+			return Fill(bitmap, head.Length);
+		}
+
+		private byte[] Fill(byte[] buffer, int read)
+		{
+			for (int count; read < buffer.Length; read += count)
+			{
+				if ((count = stream.Read(buffer, read, buffer.Length - read)) == 0)
+					return null;
+			}
+			return buffer;
+		}
+
 		private string ReadLine()
 		{
 			var line = new StringBuilder();
@@ -208,6 +292,10 @@ namespace lanleDex.Playback
 
 		private void CloseStream()
 		{
+			if (decoder != null && !decoder.HasExited)
+				decoder.Kill();
+			decoder?.Dispose();
+			decoder = null;
 			stream?.Dispose();
 			streamResponse?.Dispose();
 			stream = null;
