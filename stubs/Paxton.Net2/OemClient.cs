@@ -1,7 +1,7 @@
 // Stand-in for the door-controller server's client library, together with the server: a site
-// held in memory (Net2Site) that answers on a port of this process. Net2Site's members add
-// operators and doors and stand for a card presented at a door; they are for the example and
-// the tests.
+// held in memory (Net2Site) in this process. Nothing listens on a socket: a client finds the site
+// by its port number, once the host's name resolves. Net2Site's members add operators and doors
+// and stand for a card presented at a door; they are for the example and the tests.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -31,7 +31,7 @@ namespace Paxton.Net2.OemClientLibrary
         internal readonly HashSet<int> MonitoredStatus = new HashSet<int>();
 
         /// <summary>
-        /// Reaches the site that answers on the port, once the host's name resolves.
+        /// Finds the site held under the port number, once the host's name resolves.
         /// </summary>
         public OemClient(string host, int port)
         {
@@ -229,7 +229,7 @@ namespace Paxton.Net2.OemClientLibrary
     }
 
     /// <summary>
-    /// A site: operators, doors with their status flags and an event log, answering on a port.
+    /// A site: operators, doors with their status flags and an event log, found by its port number.
     /// </summary>
     public sealed class Net2Site : IDisposable
     {
