@@ -18,12 +18,14 @@ namespace dorraNo.IO.Sphinx.Tests
 
         public string ConnectionString => "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + file;
 
-        public void Execute(string sql)
+        public void Execute(string sql, params (string Name, object Value)[] parameters)
         {
             using var connection = new SqliteConnection("Data Source=" + file + ";Pooling=False");
             connection.Open();
             using var command = connection.CreateCommand();
             command.CommandText = sql;
+            foreach (var parameter in parameters)
+                command.Parameters.AddWithValue(parameter.Name, parameter.Value);
             command.ExecuteNonQuery();
         }
 

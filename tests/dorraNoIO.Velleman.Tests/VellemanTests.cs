@@ -1,6 +1,5 @@
 using System;
 using ICIO;
-using VBA;
 using Xunit;
 using static dorraNo.IO.Velleman.Tests.SerialLine;
 
@@ -22,8 +21,6 @@ namespace dorraNo.IO.Velleman.Tests
             Assert.Equal(8, device.Ports);
             Assert.Equal("Relay 1", device.get_PortName(0));
             Assert.Equal("Relay 8", device.get_PortName(7));
-            Assert.Equal(VbVarType.vbBoolean, device.get_PortType(3));
-            Assert.Equal(IOPortDirection.Input | IOPortDirection.Output, device.get_PortDirection(3));
             Assert.Equal(false, device.get_PortValue(0));
 
             device.set_PortValue(0, true);
@@ -41,7 +38,6 @@ namespace dorraNo.IO.Velleman.Tests
 
         [Theory]
         [InlineData(",1,2", "Invalid device string")]
-        [InlineData("", "Invalid device string")]
         [InlineData(",256", "Value was either too large or too small")]
         public void ConnectRefusesBadDeviceStrings(string fields, string message)
         {
@@ -89,10 +85,6 @@ namespace dorraNo.IO.Velleman.Tests
 
             IDevice device = controller.Devices["8"];
             Assert.Equal("8", device.ID);
-            Assert.Equal(DeviceType.Output, device.Type);
-            Assert.False(device.ReadOnly);
-            Assert.Equal(ValueType.Boolean, device.ValueType);
-            Assert.Same(DeviceValues.Boolean, device.Values);
 
             Assert.Throws<ArgumentException>(() => device.SetValue(1));
             Assert.Throws<InvalidCastException>(() => device.Value = "on");

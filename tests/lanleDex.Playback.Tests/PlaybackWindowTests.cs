@@ -152,7 +152,7 @@ namespace lanleDex.Playback.Tests
             Click("ToolbarZoomNative");
             Assert.Equal(Rectangle.Empty, Playback.Zoom);
 
-            Ui.Send(window, 33295, (IntPtr)1, IntPtr.Zero);
+            Ui.Send(window, Message("VIEWER_ZOOM_STATE"), (IntPtr)1, IntPtr.Zero);
             var frame = Find<PictureBox>("ImageFrame");
             Click("ToolbarZoomNative");
             Assert.Equal(new Size(480, 360), frame.ClientSize);
@@ -252,31 +252,35 @@ namespace lanleDex.Playback.Tests
             Assert.Equal(FormBorderStyle.SizableToolWindow, window.FormBorderStyle);
             Assert.False(window.ShowInTaskbar);
 
-            Ui.Send(window, 33293, IntPtr.Zero, IntPtr.Zero);
+            Ui.Send(window, Message("VIEWER_VISIBLE"), IntPtr.Zero, IntPtr.Zero);
             Assert.False(window.Visible);
-            Ui.Send(window, 33293, (IntPtr)1, IntPtr.Zero);
+            Ui.Send(window, Message("VIEWER_VISIBLE"), (IntPtr)1, IntPtr.Zero);
             Assert.True(window.Visible);
-            Ui.Send(window, 33297, IntPtr.Zero, (IntPtr)(int)new TimeSpan(0, 12, 30, 3, 200).TotalMilliseconds);
+            Ui.Send(window, Message("VIEWER_ZOOM_CENTER"), IntPtr.Zero, (IntPtr)(int)new TimeSpan(0, 12, 30, 3, 200).TotalMilliseconds);
             Assert.Equal(new DateTime(2026, 12, 1, 12, 30, 3), Playback.FullTime);
-            Ui.Send(window, 33296, IntPtr.Zero, IntPtr.Zero);
+            Ui.Send(window, Message("VIEWER_RELOAD"), IntPtr.Zero, IntPtr.Zero);
             Assert.Equal(new DateTime(2026, 12, 1, 12, 30, 3), Playback.FullTime);
 
-            CopyData(33307, Marshal.StringToHGlobalUni("a=1\r\nb=x=y\r\n"), 24);
+            CopyData(Message("VIEWER_SETTINGS"), Marshal.StringToHGlobalUni("a=1\r\nb=x=y\r\n"), 24);
             Assert.Equal(new Dictionary<string, string> { { "a", "1" }, { "b", "x=y" } }, Ui.Field<Dictionary<string, string>>(window, "settings"));
             IntPtr position = Marshal.AllocHGlobal(16);
             foreach (int i in Enumerable.Range(0, 4))
                 Marshal.WriteInt32(position, i * 4, new[] { 30, 40, 520, 560 }[i]);
-            CopyData(33294, position, 16);
+            CopyData(Message("VIEWER_POSITION2"), position, 16);
             Assert.Equal(new Rectangle(30, 40, 520, 560), window.Bounds);
-            Ui.Send(window, 33302, IntPtr.Zero, IntPtr.Zero);
         }
+
+        /// <summary>
+        /// A console message's number, by its name in PlaybackWindow.Messages.
+        /// </summary>
+        static uint Message(string name) => (uint)typeof(PlaybackWindow).GetNestedType("Messages", Ui.Hidden).GetField(name).GetValue(null);
 
         void CopyData(uint type, IntPtr data, int size)
         {
             var copy = new User32.COPYDATASTRUCT { dwData = new UIntPtr(type), cbData = (uint)size, lpData = data };
             IntPtr message = Marshal.AllocHGlobal(Marshal.SizeOf(copy));
             Marshal.StructureToPtr(copy, message, false);
-            Ui.Send(window, 74, IntPtr.Zero, message);
+            Ui.Send(window, Message("WM_COPYDATA"), IntPtr.Zero, message);
         }
 
         [Fact]

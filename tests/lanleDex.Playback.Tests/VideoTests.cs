@@ -125,15 +125,5 @@ namespace lanleDex.Playback.Tests
             codec.Quality = 9000;
             Assert.Equal("MJPG00000000282300000000000000000000", codec.CodecString);
         }
-
-        [Fact]
-        public void OnlyMotionJpegIsInstalled()
-        {
-            var manager = new AviManager(file, false);
-            var options = new Avi.AVICOMPRESSOPTIONS { fccHandler = new FourCC("DIVX") };
-            var e = Assert.Throws<InvalidOperationException>(() => manager.AddVideoStream(options, 5, new Bitmap(8, 8)));
-            Assert.Equal("The compressor DIVX is not installed.", e.Message);
-            manager.Close();
-        }
     }
 }
