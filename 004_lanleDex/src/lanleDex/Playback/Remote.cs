@@ -189,12 +189,9 @@ namespace lanleDex.Playback
 				}
 				if (line == null)
 					break;
-				var jpeg = new byte[int.Parse(headers["Content-Length"])];
-				for (int read = 0, count; read < jpeg.Length; read += count)
-				{
-					if ((count = stream.Read(jpeg, read, jpeg.Length - read)) == 0)
-						throw new EndOfStreamException("The stream ended inside a frame.");
-				}
+				byte[] jpeg = Fill(new byte[int.Parse(headers["Content-Length"])], 0);
+				if (jpeg == null)
+					throw new EndOfStreamException("The stream ended inside a frame.");
 				streamTime = headers["X-Frame-Time"];
 				if (streamTime == frame.Location)
 					return jpeg;
@@ -267,6 +264,10 @@ namespace lanleDex.Playback
 			return Fill(bitmap, head.Length);
 		}
 
+		/// <summary>
+		/// Reads the stream into the buffer from the place given to its end; null if the stream
+		/// ends first.
+		/// </summary>
 		private byte[] Fill(byte[] buffer, int read)
 		{
 			for (int count; read < buffer.Length; read += count)
