@@ -26,7 +26,9 @@ namespace dorraNo.IO.Velleman {
                     throw new ArgumentException("Invalid device string for the Velleman relay board driver: (" + deviceString + ")");
 
                 // The first field is used as the port name unchanged, and byte.Parse throws unless
-                // the address is 0 to 255.
+                // the address is 0 to 255. A board already connected is let go first, so its port
+                // can be opened again.
+                Disconnect();
                 board = new RelayBoard(s[0], byte.Parse(s[1]));
 
                 ports = board.Relays;

@@ -8,7 +8,7 @@ namespace dorraNo.IO.Velleman {
         ToggleRelay = 0x54,
         MomentaryRelay = 0x50,
         SetMask = 0x42,
-        EmergencyStop = 0x50
+        EmergencyStop = 0x45
     }
     internal class VellemanPort : IDisposable {
         const byte StartTx = 0x0d;
@@ -84,7 +84,7 @@ namespace dorraNo.IO.Velleman {
             }
         }
         public void EmergenecyStop() {
-            port.SendCommand(address, VellemanCommands.MomentaryRelay, 0);
+            port.SendCommand(address, VellemanCommands.EmergencyStop, 0);
         }
         public void Dispose() {
             // Clearing the field makes a second Dispose, including the finalizer's, do nothing.

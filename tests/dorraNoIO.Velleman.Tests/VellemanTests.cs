@@ -65,11 +65,11 @@ namespace dorraNo.IO.Velleman.Tests
         }
 
         [Fact]
-        public void EmergencyStopSendsParameterZero()
+        public void EmergencyStopSendsTheStopCommand()
         {
             using var board = new RelayBoard(line.BoardEnd, 255);
             board.EmergenecyStop();
-            Assert.Equal(FiveTimes(0x0D, 0xFF, 0x50, 0x00, 0xA4), line.Read(25));
+            Assert.Equal(FiveTimes(0x0D, 0xFF, 0x45, 0x00, 0xAF), line.Read(25));
         }
 
         [Fact]
