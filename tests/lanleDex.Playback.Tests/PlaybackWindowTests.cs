@@ -110,6 +110,24 @@ namespace lanleDex.Playback.Tests
         }
 
         [Fact]
+        public void DatePickerBoldsTheRecordedDaysOfEachMonthTheCalendarAsksFor()
+        {
+            var picker = new DateTimePickerEx { BoldedDates = new[] { new DateTime(2026, 10, 31), new DateTime(2026, 12, 5) } };
+            // The calendar's MCN_GETDAYSTATE (NMDAYSTATE) for the three months from October 2026.
+            IntPtr state = Marshal.AllocHGlobal(56);
+            foreach (int offset in Enumerable.Range(0, 14))
+                Marshal.WriteInt32(state, offset * 4, 0);
+            Marshal.WriteInt32(state, 16, -747);
+            Marshal.WriteInt16(state, 24, 2026);
+            Marshal.WriteInt16(state, 26, 10);
+            Marshal.WriteInt16(state, 30, 1);
+            Marshal.WriteInt32(state, 40, 3);
+            typeof(DateTimePickerEx).GetMethod("WndProc", Ui.Hidden).Invoke(picker, new object[] { System.Windows.Forms.Message.Create(IntPtr.Zero, 0x4E, IntPtr.Zero, state) });
+            IntPtr masks = Marshal.ReadIntPtr(state, 48);
+            Assert.Equal(new[] { 1u << 30, 0u, 1u << 4 }, Enumerable.Range(0, 3).Select(month => (uint)Marshal.ReadInt32(masks, month * 4)));
+        }
+
+        [Fact]
         public void GotoAnotherDayKeepsTheTimeTyped()
         {
             string folder = Ui.Recording("2026-12-01/100000000", "2026-12-01/100003000", "2026-12-02/080000000");
@@ -230,6 +248,27 @@ namespace lanleDex.Playback.Tests
             finally
             {
                 components.DeleteValue("GalleryViewer", false);
+            }
+        }
+
+        [Fact]
+        public void SizesItselfInsideAWorkingAreaBelowATopTaskbar()
+        {
+            // A taskbar 100 pixels high along the top: Mono keeps the screen's working area in a field.
+            var workingArea = typeof(Screen).GetField("workarea", Ui.Hidden);
+            Rectangle screen = Screen.PrimaryScreen.Bounds, before = Screen.PrimaryScreen.WorkingArea;
+            workingArea.SetValue(Screen.PrimaryScreen, Rectangle.FromLTRB(0, 100, screen.Right, screen.Bottom));
+            try
+            {
+                Ui.Sources(LoadDateValues.First, Ui.Source(PlaybackInfoType.Classic, "feed1", "Front door", Path.Combine(Ui.Sample, "feed1")));
+                window = new PlaybackWindow { StartPosition = FormStartPosition.Manual, Location = new Point(100, screen.Bottom - 600) };
+                window.Show();
+                Assert.True(Ui.Until(() => !Ui.Field<bool>(window, "needsInitialSize")));
+                Assert.InRange(window.Top, 100, screen.Bottom - window.Height);
+            }
+            finally
+            {
+                workingArea.SetValue(Screen.PrimaryScreen, before);
             }
         }
 

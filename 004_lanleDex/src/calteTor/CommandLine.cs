@@ -41,7 +41,7 @@ namespace calteTor {
 			for(int i = 0; i < parts.Length; ++i) { // iterate through parameters, removing quotes
 				// Restored only after Split, so quoted spaces never act as delimiters.
 				parts[i] = parts[i].Replace('\0', ' '); // restore quoted whitespace
-				if(parts[i].StartsWith("\"") && parts[i].EndsWith("\"")) { // if we're still viewing a fully quoted string
+				if(parts[i].Length > 1 && parts[i].StartsWith("\"") && parts[i].EndsWith("\"")) { // if we're still viewing a fully quoted string
 					parts[i] = parts[i].Substring(1, parts[i].Length - 2); // remove quotes
 				}
 

@@ -148,9 +148,9 @@ namespace calteTor
                             dayStates[i] = 0;
                         DateTime monthStart = dayState.stStart.ToDateTime().Date;
                         // cDayState months starting at stStart; for example a start of March 1
-                        // with three months gives an end of May 1.
-                        DateTime monthEnd = monthStart.AddMonths(dayState.cDayState - 1);
-                        for (DateTime date = monthStart; date <= monthEnd; date = date.AddDays(1))
+                        // with three months gives an end of June 1, the first day after them.
+                        DateTime monthEnd = monthStart.AddMonths(dayState.cDayState);
+                        for (DateTime date = monthStart; date < monthEnd; date = date.AddDays(1))
                         {
                             if (Array.IndexOf(boldedDates, date) >= 0)
                             {

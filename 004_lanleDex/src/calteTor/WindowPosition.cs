@@ -69,7 +69,7 @@ namespace calteTor
 				if (DwmApi.DwmGetWindowAttribute(form.Handle, (uint)DwmApi.DWMWA_EXTENDED_FRAME_BOUNDS, ref frame, Marshal.SizeOf(typeof(RECT))) != 0)
 					return;
 			}
-			catch (System.IO.FileNotFoundException)
+			catch (Exception e) when (e is System.IO.FileNotFoundException || e is DllNotFoundException || e is EntryPointNotFoundException)
 			{
 				return;
 			}

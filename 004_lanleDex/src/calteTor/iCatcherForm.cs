@@ -47,10 +47,10 @@ namespace calteTor
 						FormBorderStyle = FormBorderStyle.None;
 						if(wireFrameControl != null) {
 							hiddenControls.Clear();
-							// Only the form's direct children are hidden and recorded for
-							// restoring.
+							// Only the form's direct children that are showing are hidden and
+							// recorded for restoring.
 							foreach(Control c in Controls) {
-								if(c != wireFrameControl) {
+								if(c != wireFrameControl && c.Visible) {
 									c.Visible = false;
 									hiddenControls.Add(c);
 								}

@@ -385,7 +385,10 @@ namespace lanleDex.Playback.Viewer
                     timelineImage = lanleDex.Playback.Timeline.TimelineImage( timelineData, Timeline.ClientSize, markers );
                 }
 
+                Image oldImage = Timeline.Image;
                 Timeline.Image = timelineImage;
+                if ( oldImage != null )
+                    oldImage.Dispose();
             }
             catch
             {}

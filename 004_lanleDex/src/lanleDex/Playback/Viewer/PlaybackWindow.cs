@@ -508,10 +508,10 @@ namespace lanleDex.Playback.Viewer {
 
                     // ensure the window is on-screen
                     Point location = Location;
-                    // If the window would run past the working area, it is moved to 2.5% in from
-                    // that edge.
-                    if(location.Y + desiredSize.Height > screenBounds.Height) location.Y = (int)(screenBounds.Height * 0.025f);
-                    if(location.X + desiredSize.Width > screenBounds.Width) location.X = (int)(screenBounds.Width * 0.025f);
+                    // If the window would run past the working area's bottom or right edge, it is
+                    // moved to 2.5% in from the working area's top or left edge.
+                    if(location.Y + desiredSize.Height > screenBounds.Bottom) location.Y = screenBounds.Top + (int)(screenBounds.Height * 0.025f);
+                    if(location.X + desiredSize.Width > screenBounds.Right) location.X = screenBounds.Left + (int)(screenBounds.Width * 0.025f);
 
                     Bounds = new Rectangle(location, desiredSize);
                 }
@@ -609,8 +609,8 @@ namespace lanleDex.Playback.Viewer {
                     img.Save(path, ImageFormat.Jpeg);
                     Process galleryViewer = new Process();
                     // The gallery executable comes from the registry value, falling back to
-                    // Gallery.exe in the application folder when the value is absent.
-                    galleryViewer.StartInfo.FileName = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\dorraNo\Components", "GalleryViewer", Application.StartupPath + @"\Gallery.exe");
+                    // Gallery.exe in the application folder when the value or its key is absent.
+                    galleryViewer.StartInfo.FileName = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\dorraNo\Components", "GalleryViewer", null) ?? Application.StartupPath + @"\Gallery.exe";
                     // The path is quoted so that feed names with spaces arrive as one argument.
                     galleryViewer.StartInfo.Arguments = "\"" + path + "\"";
                     try {
@@ -634,7 +634,9 @@ namespace lanleDex.Playback.Viewer {
 
             // add timestamp
             location.Offset(0, img.Height + 30);
-            e.Graphics.DrawString("Frame time: " + time.ToString(), new Font("Arial", 10f), Brushes.Black, location);
+            using(Font font = new Font("Arial", 10f))
+                e.Graphics.DrawString("Frame time: " + time.ToString(), font, Brushes.Black, location);
+            img.Dispose();
         }
 
         private void ToolbarEnhancement_Click(object sender, EventArgs e) {
@@ -736,7 +738,6 @@ namespace lanleDex.Playback.Viewer {
                             reload = true;
                         }
                     }
-                    reload = true;
                     if(reload) {
                         try {
                             playback.Reload();

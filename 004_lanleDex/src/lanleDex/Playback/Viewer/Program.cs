@@ -213,7 +213,13 @@ namespace lanleDex.Playback.Viewer
 						break;
 					case "/c": case "-c":
 						// Takes the console window handle as a decimal integer.
-						ConsoleHandle = (IntPtr)Int32.Parse(args[a + 1]);
+						int consoleHandle;
+						if (args.Length <= a + 1 || !Int32.TryParse(args[a + 1], out consoleHandle))
+						{
+							MessageBox.Show("You need to specify a console window handle.");
+							return false;
+						}
+						ConsoleHandle = (IntPtr)consoleHandle;
 						a++;
 						break;
 					case "/d": case "-d":
@@ -278,7 +284,7 @@ namespace lanleDex.Playback.Viewer
 		/// </summary>
 		private static bool IsParameter(string arguement)
 		{
-			return arguement.Substring(0, 1) == "-" || arguement.Substring(0, 1) == "/";
+			return arguement.StartsWith("-") || arguement.StartsWith("/");
 		}
 	}
 

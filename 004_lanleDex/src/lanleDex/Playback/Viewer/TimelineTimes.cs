@@ -104,6 +104,7 @@ namespace lanleDex.Playback.Viewer
                     e.Graphics.DrawString(time, scaleFont, textBrush, loc);
                 }
             }
+            scaleFont.Dispose();
         }
     }
 }
