@@ -24,8 +24,8 @@ namespace dorraNo.IO.Sphinx
   {
     // The parent Sphinx Object
     private Sphinx parent;
-    // Dictionary of Controllers
-    private Dictionary<int, Controller> controllers = new Dictionary<int, Controller>();
+    // Dictionary of Controllers, keyed by line and DPUID
+    private Dictionary<Tuple<int, int>, Controller> controllers = new Dictionary<Tuple<int, int>, Controller>();
 
     /// <summary>
     /// Collection of Controller Objects
@@ -39,7 +39,7 @@ namespace dorraNo.IO.Sphinx
     }
 
     /// <summary>
-    /// Entries are merged by DPUID. An existing Controller object is reloaded in place, so
+    /// Entries are merged by line and DPUID. An existing Controller object is reloaded in place, so
     /// references already handed out stay current. Entries missing from the source are never
     /// removed.
     /// </summary>
@@ -53,26 +53,35 @@ namespace dorraNo.IO.Sphinx
         // length.
         foreach (ControllerInfo info in DelphiArrays.ExtractItems(Client.GetControllers(), Client.GetControllerCount(), typeof(ControllerInfo)))
         {
-          if (controllers.ContainsKey(info.DPUID))
-            controllers[info.DPUID].Load(info);
+          Tuple<int, int> key = Tuple.Create(info.LineID, info.DPUID);
+          if (controllers.ContainsKey(key))
+            controllers[key].Load(info);
           else
-            controllers.Add(info.DPUID, new Controller(parent, info));
+            controllers.Add(key, new Controller(parent, info));
         }
       } else {
         Trace.WriteLine("Updating controllers from the database");
         // parent.Database must already be an open connection.
         OleDbCommand command = new OleDbCommand("Select * From Access_Dpues Order By DPUID", parent.Database);
         OleDbDataReader reader = command.ExecuteReader();
-        while (reader.Read())
+        try
         {
-          // The cast throws if DPUID is DBNull or is not stored as a 32-bit integer.
-          int ctrl = (int)reader["DPUID"];
-          if (controllers.ContainsKey(ctrl))
-            controllers[ctrl].Load(reader);
-          else
-            controllers.Add(ctrl, new Controller(parent, reader));
+          while (reader.Read())
+          {
+            // The cast throws if DPUID is DBNull or is not stored as a 32-bit integer.
+            int ctrl = (int)reader["DPUID"];
+            Tuple<int, int> key = Tuple.Create((int)reader["LineID"], ctrl);
+            if (controllers.ContainsKey(key))
+              controllers[key].Load(reader);
+            else
+              controllers.Add(key, new Controller(parent, reader));
+          }
         }
-        reader.Close();
+        finally
+        {
+          // Closed also when a row fails to load, so the connection is free again.
+          reader.Close();
+        }
       }
     }
     /// <summary>
@@ -90,8 +99,8 @@ namespace dorraNo.IO.Sphinx
     /// <returns>Controller object</returns>
    public Controller this[int lineID, int dpuID]
     {
-      // The dictionary is keyed by DPUID alone, so finding a line and DPUID pair needs a linear
-      // scan. When nothing matches, this throws instead of returning null.
+      // Found by a linear scan of the controllers. When nothing matches, this throws instead of
+      // returning null.
       get
       {
         // find the one with the correct ID

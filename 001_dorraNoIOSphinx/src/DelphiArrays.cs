@@ -26,8 +26,9 @@ namespace dorraNo.IO.Sphinx
             // out.
             GCHandle pin = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 
-            // The count is not checked against the buffer length; the caller must make sure count
-            // times the structure size fits.
+            // A count larger than the buffer holds, as when the items change between the client's
+            // calls for the array and for its count, is cut to the items the buffer holds.
+            count = Math.Min(count, buffer.Length / Marshal.SizeOf(arrayType));
             for (Int32 i = 0; i < count; i++)
             {
                 // The instance only serves to measure the structure size; PtrToStructure replaces

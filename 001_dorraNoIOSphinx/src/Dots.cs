@@ -48,7 +48,7 @@ namespace dorraNo.IO.Sphinx
 			{
 				Trace.WriteLine("Updating dots from the client");
 				// The dot array and its count are read in two calls and unpacked together; if the
-				// dots change between the calls, the count and the array may not match.
+				// dots change between the calls, only the records that the array holds are read.
 				foreach(DotInfo info in DelphiArrays.ExtractItems(client.GetControllerDots(controller.LineID, controller.DPUID), client.GetControllerDotCount(controller.LineID, controller.DPUID), typeof(DotInfo)))
 				{
 					// Reloading into the existing object keeps references that callers already
@@ -67,20 +67,26 @@ namespace dorraNo.IO.Sphinx
 				System.Data.OleDb.OleDbCommand DotReader = new System.Data.OleDb.OleDbCommand("Select * From Access_Dots Where LineID=? and DPUID=? Order By DotID", parent.Database);
 				DotReader.Parameters.Add(new System.Data.OleDb.OleDbParameter("LineID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.LineID));
 				DotReader.Parameters.Add(new System.Data.OleDb.OleDbParameter("DPUID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.DPUID));
-				// If Read or Load throws, Close below is skipped and the reader stays open on the
-				// connection.
+				// If Read or Load throws, the reader is still closed, so the connection is free
+				// again.
 				System.Data.OleDb.OleDbDataReader rs = DotReader.ExecuteReader();
-				while(rs.Read())
+				try
 				{
-					// The cast needs DotID to be stored as a 32-bit integer; any other column type
-					// throws InvalidCastException.
-					int dotID = (int)rs["DotID"];
-					if(dots.ContainsKey(dotID))
-						dots[dotID].Load(rs);
-					else
-						dots.Add(dotID, new Dot(parent, controller, rs));
+					while(rs.Read())
+					{
+						// The cast needs DotID to be stored as a 32-bit integer; any other column type
+						// throws InvalidCastException.
+						int dotID = (int)rs["DotID"];
+						if(dots.ContainsKey(dotID))
+							dots[dotID].Load(rs);
+						else
+							dots.Add(dotID, new Dot(parent, controller, rs));
+					}
 				}
-				rs.Close();
+				finally
+				{
+					rs.Close();
+				}
 			}
 		}
 

@@ -31,9 +31,13 @@ namespace dorraNo.IO.Sphinx
         {
             get
             {
-                // Reports itself as connected and logged in whatever the actual connection state
-                // is.
-                return SystemCapabilities.IsConnectable | SystemCapabilities.CanPersistConfiguration | SystemCapabilities.IsLoggedIn | SystemCapabilities.IsConnected;
+                // Connected and logged in are reported only while the client is.
+                SystemCapabilities capabilities = SystemCapabilities.IsConnectable | SystemCapabilities.CanPersistConfiguration;
+                if (Client.Logined)
+                    capabilities |= SystemCapabilities.IsLoggedIn;
+                if (Client.Connected())
+                    capabilities |= SystemCapabilities.IsConnected;
+                return capabilities;
             }
         }
 
@@ -233,13 +237,18 @@ namespace dorraNo.IO.Sphinx
 
             OleDbDataReader reader = command.ExecuteReader();
 
-            // The reader is closed only on the normal path; an exception while reading leaves it
-            // open.
-            if (reader.HasRows)
-                while (reader.Read())
-                    resultEvents.Add(new Event(this, type, reader));
-
-            reader.Close();
+            // The reader is closed also when an event fails to read, so the connection is free
+            // again.
+            try
+            {
+                if (reader.HasRows)
+                    while (reader.Read())
+                        resultEvents.Add(new Event(this, type, reader));
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             System.Diagnostics.Trace.WriteLine("Returning " + resultEvents.Count + " events");
 

@@ -59,6 +59,15 @@ namespace dorraNo.IO.Sphinx.Tests
 
             Assert.Throws<IOItemNotFoundException>(() => system.Controllers["3"]);
             Assert.Throws<IOItemNotFoundException>(() => ((Sphinx)system).Controllers[2, 2]);
+
+            // A controller on another line with the same DPUID is a controller of its own.
+            site.Execute("Insert Into Access_Dpues Values (2, 1, 1, 1, 'TC312', '2.04', 'Gate', 1)");
+            foreach (bool login in new[] { false, true })
+            {
+                Controllers controllers = Open(login).Controllers;
+                Assert.Equal(3, controllers.Count);
+                Assert.Equal(("Main entrance", "Gate"), (controllers[1, 1].Name, controllers[2, 1].Name));
+            }
         }
 
         [Theory]
