@@ -122,7 +122,7 @@ namespace lanleDex.Playback.Tests
             Marshal.WriteInt16(state, 26, 10);
             Marshal.WriteInt16(state, 30, 1);
             Marshal.WriteInt32(state, 40, 3);
-            typeof(DateTimePickerEx).GetMethod("WndProc", Ui.Hidden).Invoke(picker, new object[] { System.Windows.Forms.Message.Create(IntPtr.Zero, 0x4E, IntPtr.Zero, state) });
+            Ui.Send(picker, 0x4E, IntPtr.Zero, state);
             IntPtr masks = Marshal.ReadIntPtr(state, 48);
             Assert.Equal(new[] { 1u << 30, 0u, 1u << 4 }, Enumerable.Range(0, 3).Select(month => (uint)Marshal.ReadInt32(masks, month * 4)));
         }

@@ -114,12 +114,12 @@ namespace lanleDex.Playback.Tests
         }
 
         /// <summary>
-        /// Hands a window message to the form's WndProc; returns the message as handled.
+        /// Hands a window message to the control's WndProc; returns the message as handled.
         /// </summary>
-        public static Message Send(Form form, uint message, IntPtr wParam, IntPtr lParam)
+        public static Message Send(Control control, uint message, IntPtr wParam, IntPtr lParam)
         {
-            var args = new object[] { Message.Create(form.Handle, (int)message, wParam, lParam) };
-            form.GetType().GetMethod("WndProc", Hidden).Invoke(form, args);
+            var args = new object[] { Message.Create(control.Handle, (int)message, wParam, lParam) };
+            control.GetType().GetMethod("WndProc", Hidden).Invoke(control, args);
             return (Message)args[0];
         }
 
