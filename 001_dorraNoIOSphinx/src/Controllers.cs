@@ -104,10 +104,10 @@ namespace dorraNo.IO.Sphinx
       get
       {
         // find the one with the correct ID
-        foreach (Controller info in controllers.Values)
+        foreach (Controller controller in controllers.Values)
         {
-          if (info.LineID == lineID && info.DPUID == dpuID)
-            return info;
+          if (controller.LineID == lineID && controller.DPUID == dpuID)
+            return controller;
         }
         throw new IOItemNotFoundException("controller");
       }

@@ -31,12 +31,7 @@ namespace dorraNo.IO.Sphinx
             count = Math.Min(count, buffer.Length / Marshal.SizeOf(arrayType));
             for (Int32 i = 0; i < count; i++)
             {
-                // The instance only serves to measure the structure size; PtrToStructure replaces
-                // it with the copied data.
-                Object tmpObj = arrayType.Assembly.CreateInstance(arrayType.FullName);
-                tmpObj = Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, i * Marshal.SizeOf(tmpObj)), arrayType);
-
-                items.Add(tmpObj);
+                items.Add(Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, i * Marshal.SizeOf(arrayType)), arrayType));
             }
 
             pin.Free();

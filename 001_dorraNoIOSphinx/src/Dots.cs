@@ -64,28 +64,28 @@ namespace dorraNo.IO.Sphinx
 				Trace.WriteLine("Updating dots from the database");
 				// The positional ? parameters are bound in the order they are added, so LineID has
 				// to be added before DPUID.
-				System.Data.OleDb.OleDbCommand DotReader = new System.Data.OleDb.OleDbCommand("Select * From Access_Dots Where LineID=? and DPUID=? Order By DotID", parent.Database);
-				DotReader.Parameters.Add(new System.Data.OleDb.OleDbParameter("LineID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.LineID));
-				DotReader.Parameters.Add(new System.Data.OleDb.OleDbParameter("DPUID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.DPUID));
+				System.Data.OleDb.OleDbCommand command = new System.Data.OleDb.OleDbCommand("Select * From Access_Dots Where LineID=? and DPUID=? Order By DotID", parent.Database);
+				command.Parameters.Add(new System.Data.OleDb.OleDbParameter("LineID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.LineID));
+				command.Parameters.Add(new System.Data.OleDb.OleDbParameter("DPUID", System.Data.OleDb.OleDbType.Integer, 0, System.Data.ParameterDirection.Input, false, 0, 0, string.Empty, System.Data.DataRowVersion.Default, controller.DPUID));
 				// If Read or Load throws, the reader is still closed, so the connection is free
 				// again.
-				System.Data.OleDb.OleDbDataReader rs = DotReader.ExecuteReader();
+				System.Data.OleDb.OleDbDataReader reader = command.ExecuteReader();
 				try
 				{
-					while(rs.Read())
+					while(reader.Read())
 					{
 						// The cast needs DotID to be stored as a 32-bit integer; any other column type
 						// throws InvalidCastException.
-						int dotID = (int)rs["DotID"];
+						int dotID = (int)reader["DotID"];
 						if(dots.ContainsKey(dotID))
-							dots[dotID].Load(rs);
+							dots[dotID].Load(reader);
 						else
-							dots.Add(dotID, new Dot(parent, controller, rs));
+							dots.Add(dotID, new Dot(parent, controller, reader));
 					}
 				}
 				finally
 				{
-					rs.Close();
+					reader.Close();
 				}
 			}
 		}

@@ -300,7 +300,7 @@ namespace dorraNo.IO.Sphinx
             get { return info.PersonnelID; }
         }
 
-        private String PersonnellName
+        private String PersonnelName
         {
             get
             {
@@ -326,7 +326,7 @@ namespace dorraNo.IO.Sphinx
 
         String IEvent.Person
         {
-            get { return PersonnellName; }
+            get { return PersonnelName; }
         }
 
         public String Description
@@ -338,7 +338,7 @@ namespace dorraNo.IO.Sphinx
                 // Negative IDs get no suffix here, but IEvent.Person would still try to look them
                 // up.
                 if (info.PersonnelID > 0)
-                    description += " by " + PersonnellName;
+                    description += " by " + PersonnelName;
 
                 return description;
             }

@@ -138,7 +138,7 @@ namespace dorraNo.IO.Sphinx
   }
 
   /// <summary>
-  /// &lt;summary&gt;Controller information unmanaged structure&lt;/summary&gt;
+  /// Controller information unmanaged structure
   /// </summary>
   [StructLayout(LayoutKind.Sequential, Pack = 2)]
   internal struct ControllerInfo
@@ -216,7 +216,7 @@ namespace dorraNo.IO.Sphinx
   }
 
   /// <summary>
-  /// &lt;summary&gt;Door state unmanaged structure&lt;/summary&gt;
+  /// Door state unmanaged structure
   /// </summary>
   [StructLayout(LayoutKind.Sequential, Pack = 2)]
   internal struct DotInfo
@@ -236,7 +236,7 @@ namespace dorraNo.IO.Sphinx
   }
 
   /// <summary>
-  /// &lt;summary&gt;Event record unmanaged structure&lt;/summary&gt;
+  /// Event record unmanaged structure
   /// </summary>
   [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 48)]
   internal struct EventInfo
@@ -260,7 +260,7 @@ namespace dorraNo.IO.Sphinx
   }
 
   /// <summary>
-  /// &lt;summary&gt;Personnel unmanaged structure&lt;/summary&gt;
+  /// Personnel unmanaged structure
   /// </summary>
   [StructLayout(LayoutKind.Sequential, Pack = 2, Size = 100)]
   internal struct PersonnelInfo
