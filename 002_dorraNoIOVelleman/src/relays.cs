@@ -83,7 +83,7 @@ namespace dorraNo.IO.Velleman {
                 return relays;
             }
         }
-        public void EmergenecyStop() {
+        public void EmergencyStop() {
             port.SendCommand(address, VellemanCommands.EmergencyStop, 0);
         }
         public void Dispose() {

@@ -51,8 +51,7 @@ namespace dorraNo.IO.Net2
             {
                 if (users[user] == userName)
                 {
-                    var ret = client.AuthenticateUser(user, password);
-                    if (ret != null)
+                    if (client.AuthenticateUser(user, password) != null)
                         return true;
                 }
             }
@@ -107,8 +106,7 @@ namespace dorraNo.IO.Net2
 
             foreach (var door in doors.DoorsList())
             {
-                var tuple = new Tuple<int, string, DoorStatusFlags>(door.Address, door.Name, (DoorStatusFlags)door.StatusFlag);
-                yield return tuple;
+                yield return new Tuple<int, string, DoorStatusFlags>(door.Address, door.Name, (DoorStatusFlags)door.StatusFlag);
             }
         }
 

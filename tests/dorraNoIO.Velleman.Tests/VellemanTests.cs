@@ -68,7 +68,7 @@ namespace dorraNo.IO.Velleman.Tests
         public void EmergencyStopSendsTheStopCommand()
         {
             using var board = new RelayBoard(line.BoardEnd, 255);
-            board.EmergenecyStop();
+            board.EmergencyStop();
             Assert.Equal(FiveTimes(0x0D, 0xFF, 0x45, 0x00, 0xAF), line.Read(25));
         }
 
