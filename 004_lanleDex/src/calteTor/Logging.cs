@@ -68,4 +68,49 @@ namespace calteTor {
             }
         }
     }
+
+    /// <summary>
+    /// Severity sits in the top two bits of the byte, which leaves the low six bits free for a
+    /// LogFeatures code.
+    /// </summary>
+    enum LogStatus : byte
+    {
+        Unknown,
+        Info = 0x40,
+        Warning = 0x80,
+        Error = 0xC0,
+        // A failure that play recovers from is logged with a warning's severity.
+        Recoverable = Warning
+    }
+
+    /// <summary>
+    /// Feature code indices.
+    /// </summary>
+    enum LogFeatures : byte
+    {
+        Unknown,
+
+        // Primary features
+        System = 0x01,
+        State,
+        Settings,
+        Device,
+        Archive,
+        WebServer,
+        PTZ,
+        IO,
+        WebView,
+        Counter,
+        Storage,
+        Camera,
+        Node,
+
+        // Extended features
+        Joystick = 0x10,
+        Authentication,
+        MobileDevices = 0x13,
+        AutoUpdates,
+        iDomain,
+        PlaybackConsole
+    }
 }

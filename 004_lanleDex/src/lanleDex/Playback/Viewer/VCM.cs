@@ -1,10 +1,5 @@
-using calteTor;
 using System;
-using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using static calteTor.DwmApi;
-using static lanleDex.Playback.Viewer.VCM;
-using Path = System.IO.Path;
 
 namespace lanleDex.Playback.Viewer
 {
@@ -62,65 +57,5 @@ namespace lanleDex.Playback.Viewer
 
 		[DllImport("MSVFW32.dll", CharSet = CharSet.Ansi)]
 		public static extern int ICClose(IntPtr hic);
-	}
-}
-
-namespace calteTor
-{
-	/// <summary>
-	/// Severity sits in the top two bits of the byte, which leaves the low six bits free for a
-	/// LogFeatures code.
-	/// </summary>
-	enum LogStatus : byte
-	{
-		Unknown,
-		Info = 0x40,
-		Warning = 0x80,
-		Error = 0xC0,
-		// A failure that play recovers from is logged with a warning's severity.
-		Recoverable = Warning
-	}
-
-	/// <summary>
-	/// Feature code indices.
-	/// </summary>
-	enum LogFeatures : byte
-	{
-		Unknown,
-
-		// Primary features
-		System = 0x01,
-		State,
-		Settings,
-		Device,
-		Archive,
-		WebServer,
-		PTZ,
-		IO,
-		WebView,
-		Counter,
-		Storage,
-		Camera,
-		Node,
-
-		// Extended features
-		Joystick = 0x10,
-		Authentication,
-		MobileDevices = 0x13,
-		AutoUpdates,
-		iDomain,
-		PlaybackConsole
-	}
-
-	internal static class DwmApi
-	{
-		/// <summary>
-		/// This attribute returns the visible frame rectangle, which can differ from GetWindowRect
-		/// bounds.
-		/// </summary>
-		internal const int DWMWA_EXTENDED_FRAME_BOUNDS = 9;
-
-		[DllImport("Dwmapi.dll")]
-		internal static extern uint DwmGetWindowAttribute(IntPtr hwnd, uint dwAttribute, ref RECT pvAttribute, int cbAttribute);
 	}
 }
