@@ -295,7 +295,7 @@ namespace lanleDex.Playback.Tests
             Assert.False(window.Visible);
             Ui.Send(window, Message("VIEWER_VISIBLE"), (IntPtr)1, IntPtr.Zero);
             Assert.True(window.Visible);
-            Ui.Send(window, Message("VIEWER_ZOOM_CENTER"), IntPtr.Zero, (IntPtr)(int)new TimeSpan(0, 12, 30, 3, 200).TotalMilliseconds);
+            Ui.Send(window, Message("VIEWER_GOTO_TIME"), IntPtr.Zero, (IntPtr)(int)new TimeSpan(0, 12, 30, 3, 200).TotalMilliseconds);
             Assert.Equal(new DateTime(2026, 12, 1, 12, 30, 3), Playback.FullTime);
             Ui.Send(window, Message("VIEWER_RELOAD"), IntPtr.Zero, IntPtr.Zero);
             Assert.Equal(new DateTime(2026, 12, 1, 12, 30, 3), Playback.FullTime);

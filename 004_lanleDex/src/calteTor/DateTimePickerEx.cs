@@ -144,7 +144,7 @@ namespace calteTor
                         NMDAYSTATE dayState = (NMDAYSTATE)m.GetLParam(typeof(NMDAYSTATE));
                         // Masks are cleared each time so days from the previous request stay
                         // unbolded.
-                        for (int i = 0; i < 3; i++)
+                        for (int i = 0; i < dayStates.Length; i++)
                             dayStates[i] = 0;
                         DateTime monthStart = dayState.stStart.ToDateTime().Date;
                         // cDayState months starting at stStart; for example a start of March 1

@@ -66,7 +66,7 @@ namespace calteTor
 			{
 				// On failure the border widths stay zero, so positions equal the form's own
 				// bounds.
-				if (DwmApi.DwmGetWindowAttribute(form.Handle, (uint)DwmApi.DWMWA_EXTENDED_FRAME_BOUNDS, ref frame, Marshal.SizeOf(typeof(RECT))) != 0)
+				if (DwmApi.DwmGetWindowAttribute(form.Handle, DwmApi.DWMWA_EXTENDED_FRAME_BOUNDS, ref frame, Marshal.SizeOf(typeof(RECT))) != 0)
 					return;
 			}
 			catch (Exception e) when (e is System.IO.FileNotFoundException || e is DllNotFoundException || e is EntryPointNotFoundException)

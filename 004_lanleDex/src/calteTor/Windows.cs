@@ -19,8 +19,8 @@ namespace calteTor
 		/// </summary>
 		static void AttachWindows(IntPtr window, bool attach)
 		{
-			uint windowProcess = User32.GetWindowThreadProcessId(window, IntPtr.Zero);
-			User32.AttachThreadInput(windowProcess, (uint)AppDomain.GetCurrentThreadId(), attach);
+			uint windowThread = User32.GetWindowThreadProcessId(window, IntPtr.Zero);
+			User32.AttachThreadInput(windowThread, (uint)AppDomain.GetCurrentThreadId(), attach);
 		}
 
 		internal static void AttachWindows(IntPtr window)

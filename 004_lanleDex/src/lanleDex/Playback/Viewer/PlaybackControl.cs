@@ -109,7 +109,7 @@ namespace lanleDex.Playback.Viewer
             // 3.
             int sliderPosition = -SpeedSlider.Minimum - 1;
 
-            int xPosition = User32.SendMessage( SpeedSlider.Handle, (uint)User32.TBM_GETTICPOS, new IntPtr( sliderPosition ), IntPtr.Zero ).ToInt32();
+            int xPosition = User32.SendMessage( SpeedSlider.Handle, User32.TBM_GETTICPOS, new IntPtr( sliderPosition ), IntPtr.Zero ).ToInt32();
 
             // The message returns -1 when the index names no interior tick, for instance when 0 is
             // an end of the range. The marker is then hidden.
@@ -378,10 +378,9 @@ namespace lanleDex.Playback.Viewer
                         timelineCrossData = playback.TimelineTripwireData;
                     }
 
-                    DateTime[] converts = timelineCrossData;
-                    TimelineMarker[] markers = new TimelineMarker[ converts.Length ];
-                    for ( int i = 0; i < converts.Length; ++i )
-                        markers[ i ] = new TimelineMarker( converts[ i ], Color.Lime );
+                    TimelineMarker[] markers = new TimelineMarker[ timelineCrossData.Length ];
+                    for ( int i = 0; i < timelineCrossData.Length; ++i )
+                        markers[ i ] = new TimelineMarker( timelineCrossData[ i ], Color.Lime );
                     timelineImage = lanleDex.Playback.Timeline.TimelineImage( timelineData, Timeline.ClientSize, markers );
                 }
 

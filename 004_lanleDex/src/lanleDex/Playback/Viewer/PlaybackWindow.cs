@@ -47,7 +47,7 @@ namespace lanleDex.Playback.Viewer {
             public const uint VIEWER_POSITION2 = 33294;
             public const uint VIEWER_ZOOM_STATE = 33295;
             public const uint VIEWER_RELOAD = 33296;
-            public const uint VIEWER_ZOOM_CENTER = 33297;
+            public const uint VIEWER_GOTO_TIME = 33297;
             public const uint VIEWER_POSITION = 33302;
             public const uint VIEWER_SETTINGS = 33307;
         }
@@ -751,7 +751,7 @@ namespace lanleDex.Playback.Viewer {
                     }
 
                     break;
-                case Messages.VIEWER_ZOOM_CENTER:
+                case Messages.VIEWER_GOTO_TIME:
                     // move to a specific time
                     try {
                         // LParam is milliseconds into the day: 3,600,000 moves to 01:00:00.

@@ -282,9 +282,9 @@ namespace lanleDex.Playback.Viewer
 		/// <summary>
 		/// True when the argument begins with - or /, the two option prefixes accepted above.
 		/// </summary>
-		private static bool IsParameter(string arguement)
+		private static bool IsParameter(string argument)
 		{
-			return arguement.StartsWith("-") || arguement.StartsWith("/");
+			return argument.StartsWith("-") || argument.StartsWith("/");
 		}
 	}
 

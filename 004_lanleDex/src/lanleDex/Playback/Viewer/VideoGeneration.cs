@@ -42,13 +42,12 @@ namespace lanleDex.Playback.Viewer {
             this.CreateVideo(start.TimeOfDay, end.TimeOfDay, filename, sizeLimit, progressCallback);
         }
         public virtual void CreateVideo(TimeSpan start, TimeSpan end, string filename, int sizeLimit, ProgressCallback progressCallback) {
-            // The bit with value 64 marks a recorder that can write the file itself and is checked
-            // first, so it wins when both bits are set; with neither bit set nothing is written
-            // and no error is raised.
-            if(((int)this.playback.Capabilities & 64) == 64) {
+            // A recorder that can write the file itself is checked first, so VideoDump wins when
+            // both are set; with neither set nothing is written and no error is raised.
+            if((this.playback.Capabilities & PlaybackCapabilities.VideoDump) != 0) {
                 System.Console.WriteLine("Using direct dump");
                 this.CreateVideoDump(start, end, filename, sizeLimit, progressCallback);
-            } else if(((int)this.playback.Capabilities & 32) == 32) {
+            } else if((this.playback.Capabilities & PlaybackCapabilities.VideoSequence) != 0) {
                 this.CreateVideoSequence(start, end, filename, sizeLimit, progressCallback);
             }
 
