@@ -407,7 +407,7 @@ namespace lanleDex.Playback.Viewer
         {
             // Maps a pixel to a time of day in proportion to the width. For example, x 223 of
             // width 446 is 0.5 of a day, which is 43,200,000 ms or 12:00:00.
-            float percentOfDay = (float)x / (float)width;
+            float percentOfDay = (float)x / width;
             int totalMillisecondsOfDay = (int)( (float)TimeSpan.FromDays( 1 ).TotalMilliseconds * percentOfDay );
             return new TimeSpan( 0, 0, 0, 0, totalMillisecondsOfDay );
         }

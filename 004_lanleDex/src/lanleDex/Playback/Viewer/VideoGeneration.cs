@@ -130,7 +130,7 @@ namespace lanleDex.Playback.Viewer {
                     iCount++;
                     // Percent done, for example 30 of 120 frames gives 25; a true return from the
                     // callback ends the loop early and keeps what was written.
-                    if (progressCallback((int)(((float)iCount / (float)frameCount) * 100), "Exporting frame from " + this.playback.GetVideoTime().ToString()))
+                    if (progressCallback((int)(((float)iCount / frameCount) * 100), "Exporting frame from " + this.playback.GetVideoTime().ToString()))
                         break;
 
 
