@@ -629,7 +629,7 @@ namespace lanleDex.Playback.Viewer
             this.SliderTimer = new System.Windows.Forms.Timer( this.components );
             this.Timeline = new System.Windows.Forms.PictureBox();
             this.SpeedNativeMarker = new System.Windows.Forms.PictureBox();
-            this.timeline1 = new lanleDex.Playback.Viewer.TimelineTimes();
+            this.TimelineTimes = new lanleDex.Playback.Viewer.TimelineTimes();
             this.ResizeHandle = new calteTor.SizeHandle();
             this.DateControl = new calteTor.DateTimePickerEx();
             DateLabel = new System.Windows.Forms.Label();
@@ -928,16 +928,16 @@ namespace lanleDex.Playback.Viewer
             this.SpeedNativeMarker.TabIndex = 16;
             this.SpeedNativeMarker.TabStop = false;
             // 
-            // timeline1
+            // TimelineTimes
             // 
-            this.timeline1.Anchor = ( (System.Windows.Forms.AnchorStyles)( ( ( System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left )
+            this.TimelineTimes.Anchor = ( (System.Windows.Forms.AnchorStyles)( ( ( System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left )
                         | System.Windows.Forms.AnchorStyles.Right ) ) );
-            this.timeline1.Location = new System.Drawing.Point( 11, 19 );
-            this.timeline1.Margin = new System.Windows.Forms.Padding( 11, 0, 11, 0 );
-            this.timeline1.MinimumSize = new System.Drawing.Size( 0, 11 );
-            this.timeline1.Name = "timeline1";
-            this.timeline1.Size = new System.Drawing.Size( 447, 12 );
-            this.timeline1.TabIndex = 0;
+            this.TimelineTimes.Location = new System.Drawing.Point( 11, 19 );
+            this.TimelineTimes.Margin = new System.Windows.Forms.Padding( 11, 0, 11, 0 );
+            this.TimelineTimes.MinimumSize = new System.Drawing.Size( 0, 11 );
+            this.TimelineTimes.Name = "TimelineTimes";
+            this.TimelineTimes.Size = new System.Drawing.Size( 447, 12 );
+            this.TimelineTimes.TabIndex = 0;
             // 
             // ResizeHandle
             // 
@@ -967,7 +967,7 @@ namespace lanleDex.Playback.Viewer
             this.AutoScaleDimensions = new System.Drawing.SizeF( 6F, 13F );
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add( this.SpeedNativeMarker );
-            this.Controls.Add( this.timeline1 );
+            this.Controls.Add( this.TimelineTimes );
             this.Controls.Add( this.MotionOnly );
             this.Controls.Add( this.ResizeHandle );
             this.Controls.Add( this.LoopLabel );
@@ -1019,7 +1019,7 @@ namespace lanleDex.Playback.Viewer
         private calteTor.SizeHandle ResizeHandle;
         private System.Windows.Forms.ComboBox MotionOnly;
         private System.Windows.Forms.Timer SliderTimer;
-        private TimelineTimes timeline1;
+        private TimelineTimes TimelineTimes;
         private System.Windows.Forms.PictureBox SpeedNativeMarker;
 
         #endregion
