@@ -69,8 +69,7 @@ namespace dorraNo.IO.Sphinx
           while (reader.Read())
           {
             // The cast throws if DPUID is DBNull or is not stored as a 32-bit integer.
-            int ctrl = (int)reader["DPUID"];
-            Tuple<int, int> key = Tuple.Create((int)reader["LineID"], ctrl);
+            Tuple<int, int> key = Tuple.Create((int)reader["LineID"], (int)reader["DPUID"]);
             if (controllers.ContainsKey(key))
               controllers[key].Load(reader);
             else
@@ -99,16 +98,13 @@ namespace dorraNo.IO.Sphinx
     /// <returns>Controller object</returns>
    public Controller this[int lineID, int dpuID]
     {
-      // Found by a linear scan of the controllers. When nothing matches, this throws instead of
+      // Found by its key in the dictionary. When nothing matches, this throws instead of
       // returning null.
       get
       {
-        // find the one with the correct ID
-        foreach (Controller controller in controllers.Values)
-        {
-          if (controller.LineID == lineID && controller.DPUID == dpuID)
-            return controller;
-        }
+        Controller controller;
+        if (controllers.TryGetValue(Tuple.Create(lineID, dpuID), out controller))
+          return controller;
         throw new IOItemNotFoundException("controller");
       }
     }
